@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class GameManager : MonoBehaviour
+{
+    // オーディオ
+    public AudioSource audioSource;
+
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}
