@@ -259,11 +259,11 @@ public class BattleEvent : MonoBehaviour
         }
         else if (enemy == EnemyType.Rare)
         {
-            no = getCrossEnemyId(Floor);
+            no = getRareEnemyId(Floor);
         }
         else if (enemy == EnemyType.Cross)
         {
-            no = getRareEnemyId(Floor);
+            no = getCrossEnemyId(Floor);
         }
         else if (enemy == EnemyType.Cemetary)
         {

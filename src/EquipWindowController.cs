@@ -20,8 +20,8 @@ public class EquipWindowController : MonoBehaviour
     [SerializeField] private EquipLoad equipLoad;
     [SerializeField] private GameObject cursorObject;
     [SerializeField] private Text textItemDescription;
-    [SerializeField] private Button buttonEquip;
-    [SerializeField] private Button buttonDrop;
+    [SerializeField] private UnityEngine.UI.Button buttonEquip;
+    [SerializeField] private UnityEngine.UI.Button buttonDrop;
     [SerializeField] private Text textButtonEquip;
     [SerializeField] private Text textButtonDrop;
     [SerializeField] private Color colorPrice;

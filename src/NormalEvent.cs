@@ -672,7 +672,7 @@ public class NormalEvent : MonoBehaviour
         // おそらくチュートリアルと戦闘中は同時に発生しない
         if (_TutorialController.IsSwitchToTutorial())
         {
-            if (_TutorialController.phase != TutorialController.Phase.No)
+            if (_TutorialController.phase != TutorialController.Phase.None)
                 _TutorialController.InitCommon();
             _TutorialController.Play();
             return;

@@ -54,10 +54,10 @@ public class TutorialController : MonoBehaviour
     [Header("教学中登场的敌人ID")]
     [SerializeField] private int TurotialCharacterId = 999;
 
-    [SerializeField] private Button ItemChangeButton1;
-    [SerializeField] private Button ItemChangeButton2;
-    [SerializeField] private Button EquipChangeButton1;
-    [SerializeField] private Button EquipChangeButton2;
+    [SerializeField] private UnityEngine.UI.Button ItemChangeButton1;
+    [SerializeField] private UnityEngine.UI.Button ItemChangeButton2;
+    [SerializeField] private UnityEngine.UI.Button EquipChangeButton1;
+    [SerializeField] private UnityEngine.UI.Button EquipChangeButton2;
     [SerializeField] private Text ItemWindowMessage;
     [SerializeField] private Text EquipWindowMessage;
 
