@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Rows of the MonsterData table (Resources/Data/MonsterData), in the shape the sheet importer gives.
+/// </summary>
+public class Entity_MonsterData : ScriptableObject
+{
+	public List<Sheet> sheets = new List<Sheet>();
+
+	[System.Serializable]
+	public class Sheet
+	{
+		public string name = string.Empty;
+		public List<Param> list = new List<Param>();
+	}
+
+	[System.Serializable]
+	public class Param
+	{
+		public int MonsterID;
+		public string MonsterName;
+		public string MonsterImage;
+		public int MonsterAtt;
+		public int MonsterTurn;
+		public int MonsterHp;
+		public int MonsterAtk;
+		public int MonsterDef;
+		public int MonsterAgi;
+		public int MonsterMag;
+		public int ActRate01;
+		public int ActRate02;
+		public int ActRate03;
+		public int ActRate04;
+		public int ActRate05;
+		public int ActRate06;
+		public int ActRate07;
+		public int ActRate08;
+		public int ActRate09;
+		public int ActRate10;
+		public int MonsterGold;
+		public int MonsterExp;
+		public int MonsterDrop;
+		public int DropRate;
+	}
+}

@@ -1,0 +1,132 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The warp window: one WarpSelect cell per opened stage (its entrance), and one more for its
+/// half-way point once the player has walked that far. A cell moves the player there.
+/// </summary>
+public class WarpWindowController : MonoBehaviour
+{
+    public GameObject WarpWindow;
+
+    [SerializeField] GameObject warpSelectTemplate;     // a WarpSelect cell, cloned for each destination
+    [SerializeField] Transform warpSelectParent;        // where the cells go
+    [SerializeField] SpriteAnimation warpAnimation;     // the goal's magic circle (NormalEvent's), put away when warping from the goal
+
+    List<GameObject> listWarpSelect = new List<GameObject>();
+
+    NormalEvent _NormalEvent;
+    BattleEvent _BattleEvent;
+    PlayerData playerData;
+    SoundManager soundManager;
+
+    void Awake()
+    {
+        _NormalEvent = NormalEvent.GetInstance();
+        _BattleEvent = BattleEvent.GetInstance();
+        playerData = PlayerData.GetInstance();
+        soundManager = SoundManager.GetInstance();
+    }
+
+    int GetHalfMeter(int stage)
+    {
+        return _NormalEvent._StageDataStatus.GetData(stage).Length / 2;
+    }
+
+    /// <summary>
+    /// Opens the window. Used in an arena battle, the battle is left first.
+    /// </summary>
+    public void WarpMode()
+    {
+        if (playerData.IsInArena() && _BattleEvent.IsInBattle)
+        {
+            LeaveArenaBattle();
+        }
+
+        foreach (GameObject cell in listWarpSelect)
+        {
+            cell.SetActive(false);
+            Destroy(cell);
+        }
+        listWarpSelect.Clear();
+
+        for (int stage = 1; stage <= PlayerData.MaxStage; stage++)
+        {
+            if (!playerData.IsStageOpened(stage))
+            {
+                continue;
+            }
+            AddWarpSelect(stage, false);
+            if (playerData.GetMaxStageWalkLength(stage) >= GetHalfMeter(stage))
+            {
+                AddWarpSelect(stage, true);
+            }
+        }
+
+        _NormalEvent.GetComponent<Button>().WarpMainText.text = "要传送到哪里？";
+        WarpWindow.SetActive(true);
+    }
+
+    void AddWarpSelect(int stage, bool isHalf)
+    {
+        GameObject cell = Instantiate(warpSelectTemplate, warpSelectParent, false);
+        cell.SetActive(true);
+        WarpSelect warpSelect = cell.GetComponent<WarpSelect>();
+        warpSelect.StageNumber = stage;
+        warpSelect.IsHalf = isHalf;
+        warpSelect.Text = cell.GetComponentInChildren<Text>(true);
+        warpSelect.Text.text = string.Format("{0} {1}m",
+            _NormalEvent._StageDataStatus.GetStageName(stage), isHalf ? GetHalfMeter(stage) : 0);
+        listWarpSelect.Add(cell);
+    }
+
+    /// <summary>
+    /// 闘技場の戦闘から離脱: the fight ends as by an escape, and the arena's own buttons come back
+    /// (forward, or the warp again).
+    /// </summary>
+    void LeaveArenaBattle()
+    {
+        _BattleEvent.IsInBattle = false;
+        _BattleEvent.DeleteBattleImage();
+        CardManager.GetInstance().SetEnableCard(false);
+        playerData.ResetStatusForBattleEnd(true);
+
+        _NormalEvent.NormalButton_L.SetActive(true);
+        _NormalEvent.NormalButton_R.SetActive(true);
+        _NormalEvent.NormalButton_LText.text = "前进";
+        _NormalEvent.NormalButton_RText.text = "传送";
+    }
+
+    /// <summary>
+    /// A cell was chosen: the player moves to that stage's entrance or half-way point behind a
+    /// fade, and the normal screen is shown there.
+    /// </summary>
+    public void OnClickStageButton(WarpSelect warpSelect)
+    {
+        soundManager.PlaySE(SoundManager.SE.ButtonPush);
+        WarpWindow.SetActive(false);
+        _NormalEvent.DisableInput();
+
+        warpAnimation.StopAnimation();
+        warpAnimation.HideAnimationObject();
+        _NormalEvent._ClearWindowController.CloseWindow();
+
+        playerData.StageNumber = warpSelect.StageNumber;
+        playerData.MeterCount = warpSelect.IsHalf ? GetHalfMeter(warpSelect.StageNumber) : 0;
+        soundManager.PlaySE(SoundManager.SE.FootStep);
+
+        SceneFadeManager.GetInstance().FadeOut(_NormalEvent.intervalWarpFade, () =>
+        {
+            _NormalEvent.GetNormalMode(true);
+            // Inside the arena the normal screen goes straight on to the next event, which says
+            // what happens.
+            if (!playerData.IsInArena())
+            {
+                _NormalEvent.SetMessage(string.Format("已传送至{0}。",
+                    _NormalEvent._StageDataStatus.GetStageName(playerData.StageNumber)));
+            }
+            SceneFadeManager.GetInstance().FadeIn(_NormalEvent.intervalWarpFade, () => { });
+        });
+    }
+}

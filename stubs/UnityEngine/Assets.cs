@@ -1,0 +1,26 @@
+// Stands in for Unity's asset types ScriptableObject, Sprite and AudioClip (no art or sound ships: sprites and clips are names only).
+using System;
+
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            return (T)CreateInstance(typeof(T));
+        }
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            return (ScriptableObject)Activator.CreateInstance(type);
+        }
+    }
+
+    public sealed class Sprite : Object
+    {
+    }
+
+    public sealed class AudioClip : Object
+    {
+    }
+}

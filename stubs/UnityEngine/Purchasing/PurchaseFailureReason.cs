@@ -1,0 +1,15 @@
+// Stands in for Unity IAP's UnityEngine.Purchasing.PurchaseFailureReason (the enum only).
+namespace UnityEngine.Purchasing
+{
+    public enum PurchaseFailureReason
+    {
+        PurchasingUnavailable,
+        ExistingPurchasePending,
+        ProductUnavailable,
+        SignatureInvalid,
+        UserCancelled,
+        PaymentDeclined,
+        DuplicateTransaction,
+        Unknown,
+    }
+}

@@ -1,0 +1,20 @@
+// Stands in for Unity's UI graphics (UnityEngine.UI.Graphic, Text, Image): values only, nothing is drawn.
+namespace UnityEngine.UI
+{
+    public class Graphic : MonoBehaviour
+    {
+        public Color color = Color.white;
+        public bool raycastTarget = true;
+    }
+
+    public class Text : Graphic
+    {
+        public string text = "";
+    }
+
+    public class Image : Graphic
+    {
+        public Sprite sprite;
+        public float fillAmount = 1f;
+    }
+}
