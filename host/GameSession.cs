@@ -76,7 +76,7 @@ public sealed class GameSession : IDisposable
     void Settle()
     {
         EngineLoop.RunUntilIdle();
-        while (requestedScene != null)
+        for (int loads = 0; requestedScene != null; loads++)
         {
             string name = requestedScene;
             requestedScene = null;
@@ -85,12 +85,19 @@ public sealed class GameSession : IDisposable
             {
                 notes.Add(string.Format("scene {0} is not part of this code: GameScene is loaded again", name));
             }
+            if (loads == MaxLoadsAtOnce)
+            {
+                notes.Add("the scene asks for another scene each time it loads: stopped here");
+                break;
+            }
             PreviewLabs.PlayerPrefs.Flush();
             LoadGameScene();
             EngineLoop.RunUntilIdle();
         }
         CollectLog();
     }
+
+    const int MaxLoadsAtOnce = 3;
 
     void CollectLog()
     {

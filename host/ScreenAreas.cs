@@ -111,6 +111,11 @@ public static class ScreenAreas
         ["BadStatusBasePanel"] = ScreenArea.Game,
         ["GameOverWindow"] = ScreenArea.Game,
         ["StoneAddWindow"] = ScreenArea.Game,
+        // command buttons over the ones made before them in the bar (see GameScene)
+        ["BattleButton_L"] = ScreenArea.Left,
+        ["BattleButton_R"] = ScreenArea.Right,
+        ["ItemGetButton"] = ScreenArea.Left,
+        ["TresureCancelButton"] = ScreenArea.Right,
         // over the whole screen
         ["OptionWindow"] = ScreenArea.All,
         ["DialogWindow"] = ScreenArea.All,

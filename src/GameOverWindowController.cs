@@ -229,6 +229,7 @@ public class GameOverWindowController : MonoBehaviour
         else
         { 
             soundManager.RestartBGM();
+            _NormalEvent._PlayerStatus.ShowStatus(false);
             _NormalEvent.EnableInput(false);
             fadeWindowController.Hide();
             gameOverWindow.SetActive(false);

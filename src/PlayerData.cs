@@ -664,11 +664,16 @@ public class PlayerData : MonoBehaviour
     #region 保存
     /// <summary>
     /// Writes the player's keys; with isLoad also the items, the equipment and the cards. Then the
-    /// store is written to its file.
+    /// store is written to its file. While the tutorial plays the player's keys keep the real state
+    /// (Restore reads them back when the tutorial was resumed after a restart).
     /// </summary>
     public void Save(bool isLoad)
     {
-        SaveData();
+        TutorialController tutorial = TutorialController.GetInstance();
+        if (tutorial == null || tutorial.IsPassed)
+        {
+            SaveData();
+        }
         if (isLoad)
         {
             itemLoad.Save();
@@ -806,12 +811,13 @@ public class PlayerData : MonoBehaviour
 
     /// <summary>
     /// Puts the state kept by Backup back. Without a Backup in this session (the tutorial resumed
-    /// after a restart) the current state stays.
+    /// after a restart) the real state is read back from the store, which Save left untouched.
     /// </summary>
     public void Restore()
     {
         if (backup == null)
         {
+            Load();
             return;
         }
         data = backup;

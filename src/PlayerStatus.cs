@@ -129,11 +129,12 @@ public class PlayerStatus : MonoBehaviour
     }
 
     /// <summary>
-    /// The equipment has changed: its share of the totals is summed again.
+    /// The equipment has changed: its share of the totals is summed again and the status texts
+    /// show the new totals.
     /// </summary>
     public void ChangeParamByEquip()
     {
-        StatusCalc();
+        ShowStatus(false);
     }
     #endregion
 
