@@ -354,6 +354,7 @@ public class EventAndWindowTests
             Raise(h, gem => gem.GetComponent<BattleEvent>().BattleEventRaise());
             BattleEvent battle = h.Get<BattleEvent>("GameEventManager");
             battle._MonsterData.Monsterhp = 1000;
+            battle._MonsterData.MonsterAtt = 0;
             Assert.Null(h.Press("ItemButton"));
             Assert.Null(h.Tap("item", 1));
             Assert.Null(h.Press("ItemUseButton"));          // the fire charm: 40
@@ -439,7 +440,8 @@ public class EventAndWindowTests
             wear(101);
 
             while (equips.IsCanAddItem()) equips.AddItem(new EquipItemInfo(equips.GetEquipData(100), 0));
-            Assert.Null(h.Press("EquipChangeButton2"));     // shown again with the bag full
+            Assert.Null(h.Press("ItemButton"));             // shown again with the bag full
+            Assert.Null(h.Press("ItemButton"));
             Assert.Null(h.Press("ItemChangeButton2"));
             Assert.Null(h.Tap("slot", 2));                  // nowhere to put the helm
             Assert.Equal("EquipButton is not interactable", h.Press("EquipButton"));
