@@ -22,6 +22,7 @@ public sealed class GameSession : IDisposable
     public GameScene Scene { get; private set; }
 
     readonly List<string> notes = new List<string>();
+    readonly List<string> passedMessages = new List<string>();
     readonly List<GameObject> listedButtons = new List<GameObject>();
     string requestedScene;
     int logSeen;
@@ -75,7 +76,7 @@ public sealed class GameSession : IDisposable
     /// </summary>
     void Settle()
     {
-        EngineLoop.RunUntilIdle();
+        RunNotingMessages();
         for (int loads = 0; requestedScene != null; loads++)
         {
             string name = requestedScene;
@@ -92,12 +93,28 @@ public sealed class GameSession : IDisposable
             }
             PreviewLabs.PlayerPrefs.Flush();
             LoadGameScene();
-            EngineLoop.RunUntilIdle();
+            RunNotingMessages();
         }
         CollectLog();
     }
 
     const int MaxLoadsAtOnce = 3;
+
+    // Runs until idle a quarter second at a time, keeping the messages that went by on the way.
+    void RunNotingMessages()
+    {
+        string last = TextOf("MainText");
+        for (double end = EngineLoop.Now + 60; EngineLoop.Now < end && !EngineLoop.RunUntilIdle(0.25f);)
+        {
+            EngineLoop.Frame();
+            string now = TextOf("MainText");
+            if (now == null || now == last) continue;
+            int count = passedMessages.Count;
+            if (count > 0 && OneLine(now).StartsWith(passedMessages[count - 1])) passedMessages.RemoveAt(count - 1);
+            passedMessages.Add(OneLine(now));
+            last = now;
+        }
+    }
 
     void CollectLog()
     {
@@ -395,10 +412,22 @@ public sealed class GameSession : IDisposable
         var sb = new StringBuilder();
         foreach (string note in notes) sb.Append("! ").AppendLine(note);
         notes.Clear();
+        string shown = TextOf("MainText");
+        foreach (string message in passedMessages)
+        {
+            if (shown == null || !OneLine(shown).StartsWith(message)) sb.Append("~ ").AppendLine(message);
+        }
+        passedMessages.Clear();
         sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "== {0}  {1:0.0}s ==", GameScene.Name, EngineLoop.Now));
         foreach (var pair in ShowingTexts())
         {
             sb.Append(pair.Key).Append(": ").AppendLine(OneLine(pair.Value));
+        }
+
+        GameObject gauge = Scene.Find("EnemyGauge");
+        if (gauge.activeInHierarchy)
+        {
+            sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "EnemyGauge: {0:0}%", gauge.GetComponent<Image>().fillAmount * 100));
         }
 
         var cards = new List<string>();

@@ -782,7 +782,9 @@ public class BattleEvent : MonoBehaviour
         playerData.RegisterMinClearTurn();
         playerData.AddClearCount();
         playerData.ResetGameClear();
-        // Clear flags, best turn count and clear count are recorded before the ending scene loads.
+        // Clear flag, best turn count, clear count and the new run at stage 1 are saved, then the ending scene loads.
+        Save();
+        playerData.Save(true);
         SceneFadeManager.GetInstance().MoveScene("EndingScene");
     }
     public bool IsBossBattle()

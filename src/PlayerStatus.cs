@@ -31,6 +31,8 @@ public class PlayerStatus : MonoBehaviour
     int equipMag;
     int equipAgi;
 
+    GameObject[] badStatusIcons;    // 状態異常アイコン (BadStatusHelpController.Type の順): 掛かっているものだけ表示
+
     /// <summary>
     /// Null when no "PlayerStatus" object is in the scene.
     /// </summary>
@@ -48,6 +50,7 @@ public class PlayerStatus : MonoBehaviour
     {
         playerData = PlayerData.GetInstance();
         soundManager = SoundManager.GetInstance();
+        badStatusIcons = Array.ConvertAll(Enum.GetNames(typeof(BadStatusHelpController.Type)), name => GameObject.Find("Icon" + name));
     }
 
     void Start()
@@ -157,6 +160,8 @@ public class PlayerStatus : MonoBehaviour
             status += "\n" + badStatus;
         }
         textStatus.text = status;
+        bool[] isBadStatus = { false, playerData.IsBleed, playerData.IsPoison, playerData.IsParalysis, playerData.IsStone, playerData.IsCurse };
+        for (int i = 0; i < badStatusIcons.Length; i++) badStatusIcons[i].SetActive(isBadStatus[i]);
 
         GrowthTypeData growthType = playerData.GetComponent<GrowthTypeStatus>().GetData(playerData.PlayerGrowthType);
         button.StatusMainText.text = string.Format(

@@ -91,6 +91,8 @@ public class WarpWindowController : MonoBehaviour
         _BattleEvent.DeleteBattleImage();
         CardManager.GetInstance().SetEnableCard(false);
         playerData.ResetStatusForBattleEnd(true);
+        _BattleEvent.Save();
+        playerData.Save(true);
 
         _NormalEvent.NormalButton_L.SetActive(true);
         _NormalEvent.NormalButton_R.SetActive(true);
