@@ -31,7 +31,7 @@ public class PlayerStatus : MonoBehaviour
     int equipMag;
     int equipAgi;
 
-    GameObject[] badStatusIcons;    // 状態異常アイコン (BadStatusHelpController.Type の順): 掛かっているものだけ表示
+    [SerializeField] GameObject[] badStatusIcons;   // 状態異常アイコン (BadStatusHelpController.Type の順): 掛かっているものだけ表示
 
     /// <summary>
     /// Null when no "PlayerStatus" object is in the scene.
@@ -50,7 +50,6 @@ public class PlayerStatus : MonoBehaviour
     {
         playerData = PlayerData.GetInstance();
         soundManager = SoundManager.GetInstance();
-        badStatusIcons = Array.ConvertAll(Enum.GetNames(typeof(BadStatusHelpController.Type)), name => GameObject.Find("Icon" + name));
     }
 
     void Start()
