@@ -35,10 +35,6 @@ public class EquipSelect : MonoBehaviour
         soundManager = SoundManager.GetInstance();
     }
 
-    void Update()
-    {
-    }
-
     public void OnClickImage()
     {
         soundManager.PlaySE(SoundManager.SE.ButtonPush);

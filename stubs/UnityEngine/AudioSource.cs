@@ -9,36 +9,20 @@ namespace UnityEngine
         public float volume = 1f;
         public bool loop;
 
-        /// <summary>True from Play until Stop or Pause (clips here have no length).</summary>
+        /// <summary>True from Play until Stop (clips here have no length).</summary>
         public bool isPlaying { get; private set; }
 
         /// <summary>The clips PlayOneShot was asked for, oldest first, with their volume scale.</summary>
         public readonly List<KeyValuePair<AudioClip, float>> oneShots = new List<KeyValuePair<AudioClip, float>>();
 
-        private bool paused;
-
         public void Play()
         {
             isPlaying = clip != null;
-            paused = false;
         }
 
         public void Stop()
         {
             isPlaying = false;
-            paused = false;
-        }
-
-        public void Pause()
-        {
-            paused = isPlaying;
-            isPlaying = false;
-        }
-
-        public void UnPause()
-        {
-            isPlaying = paused;
-            paused = false;
         }
 
         public void PlayOneShot(AudioClip clip)

@@ -7,8 +7,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error,
-        Assert,
-        Warning,
         Log,
         Exception,
     }
@@ -46,8 +44,6 @@ namespace UnityEngine
         }
 
         public static void Log(object message) { Write(LogType.Log, Text(message)); }
-
-        public static void LogWarning(object message) { Write(LogType.Warning, Text(message)); }
 
         public static void LogError(object message) { Write(LogType.Error, Text(message)); }
 

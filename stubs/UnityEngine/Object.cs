@@ -169,10 +169,5 @@ namespace UnityEngine
         {
             EngineLoop.StopCoroutines(this, routine);
         }
-
-        public void StopAllCoroutines()
-        {
-            EngineLoop.StopCoroutines(this, null);
-        }
     }
 }

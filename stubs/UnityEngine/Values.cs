@@ -102,9 +102,6 @@ namespace UnityEngine
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static int Min(int a, int b) { return a < b ? a : b; }
 
-        /// <summary>Halves go to the even number, as Unity documents.</summary>
-        public static int RoundToInt(float f) { return (int)Math.Round(f); }
-
         public static float Clamp(float value, float min, float max)
         {
             return value < min ? min : value > max ? max : value;

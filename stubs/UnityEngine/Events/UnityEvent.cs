@@ -22,11 +22,6 @@ namespace UnityEngine.Events
             listeners.Add(listener);
         }
 
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
         protected Delegate[] Snapshot()
         {
             return listeners.ToArray();
