@@ -28,6 +28,7 @@ public class ClearWindowController : MonoBehaviour
     public void ShowWindow()
     {
         isActive = true;
+        playerData.SetClearFlag(playerData.StageNumber, true);
         // 前进 here would walk past the last stage: only the warp leads on.
         _NormalEvent.DeleteNormalImage();
         textMessage.text = string.Format("已踏破{0}！\n可传送至已开放的区域。",

@@ -3,8 +3,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The warp window: one WarpSelect cell per opened stage (its entrance), and one more for its
-/// half-way point once the player has walked that far. A cell moves the player there.
+/// The warp window: one WarpSelect cell per opened stage or stage after a cleared one (its
+/// entrance), and one more for its half-way point once the player has walked that far. A cell
+/// moves the player there.
 /// </summary>
 public class WarpWindowController : MonoBehaviour
 {
@@ -34,16 +35,8 @@ public class WarpWindowController : MonoBehaviour
         return _NormalEvent._StageDataStatus.GetData(stage).Length / 2;
     }
 
-    /// <summary>
-    /// Opens the window. Used in an arena battle, the battle is left first.
-    /// </summary>
     public void WarpMode()
     {
-        if (playerData.IsInArena() && _BattleEvent.IsInBattle)
-        {
-            LeaveArenaBattle();
-        }
-
         foreach (GameObject cell in listWarpSelect)
         {
             cell.SetActive(false);
@@ -53,7 +46,7 @@ public class WarpWindowController : MonoBehaviour
 
         for (int stage = 1; stage <= PlayerData.MaxStage; stage++)
         {
-            if (!playerData.IsStageOpened(stage))
+            if (!playerData.IsStageOpened(stage) && !playerData.IsStageClear(stage - 1))
             {
                 continue;
             }
@@ -82,8 +75,7 @@ public class WarpWindowController : MonoBehaviour
     }
 
     /// <summary>
-    /// 闘技場の戦闘から離脱: the fight ends as by an escape, and the arena's own buttons come back
-    /// (forward, or the warp again).
+    /// 闘技場の戦闘から離脱: the fight ends as by an escape.
     /// </summary>
     void LeaveArenaBattle()
     {
@@ -93,19 +85,18 @@ public class WarpWindowController : MonoBehaviour
         playerData.ResetStatusForBattleEnd(true);
         _BattleEvent.Save();
         playerData.Save(true);
-
-        _NormalEvent.NormalButton_L.SetActive(true);
-        _NormalEvent.NormalButton_R.SetActive(true);
-        _NormalEvent.NormalButton_LText.text = "前进";
-        _NormalEvent.NormalButton_RText.text = "传送";
     }
 
     /// <summary>
-    /// A cell was chosen: the player moves to that stage's entrance or half-way point behind a
-    /// fade, and the normal screen is shown there.
+    /// A cell was chosen: an arena battle is left, and the player moves to that stage's entrance
+    /// or half-way point behind a fade, and the normal screen is shown there.
     /// </summary>
     public void OnClickStageButton(WarpSelect warpSelect)
     {
+        if (playerData.IsInArena() && _BattleEvent.IsInBattle)
+        {
+            LeaveArenaBattle();
+        }
         soundManager.PlaySE(SoundManager.SE.ButtonPush);
         WarpWindow.SetActive(false);
         _NormalEvent.DisableInput();

@@ -155,9 +155,9 @@ public class BossTests
     }
 
     [Theory]
-    [InlineData(7, 390, "深渊之主", "已踏破黑暗深渊！")]      // stage 7's goal, walked to
-    [InlineData(9, 90, "斗技场之王", "已踏破斗技场！")]        // the arena's: its steps go on by themselves
-    public void AGoalOfTheLastStagesShowsTheClearWindowWhoseItemAndWarpButtonsLeadOn(int stage, int meter, string boss, string cleared)
+    [InlineData(7, 390, "深渊之主", "已踏破黑暗深渊！", "虚空回廊 0m")]      // stage 7's goal, walked to
+    [InlineData(9, 90, "斗技场之王", "已踏破斗技场！", "魔神斗技场 0m")]     // the arena's: its steps go on by themselves
+    public void AGoalOfTheLastStagesShowsTheClearWindowWhoseItemAndWarpButtonsLeadOn(int stage, int meter, string boss, string cleared, string opened)
     {
         using (var game = Start("PlayerData.StageNumber=" + stage, "PlayerData.MeterCount=" + meter,
             "PlayerData.StageOpenedFlag" + stage + "=1"))
@@ -173,7 +173,9 @@ public class BossTests
             Play(game, "press ItemButton");                            // the item window closes
             Assert.Equal(cleared + "\n可传送至已开放的区域。", game.Text("ClearText"));
 
-            Play(game, "press ClearWarpButton", "tap warp 0");
+            Play(game, "press ClearWarpButton");
+            Assert.EndsWith(", 3 " + opened, game.Screen.Split('\n').Single(l => l.StartsWith("warp: ")));
+            Play(game, "tap warp 0");
             Assert.Equal("已传送至幽暗洞窟。", game.Text("MainText"));
             Assert.Equal("幽暗洞窟 0m", game.Text("MeterText"));
             Assert.Null(game.Text("ClearText"));
@@ -182,7 +184,7 @@ public class BossTests
     }
 
     [Fact]
-    public void InTheArenaEachStepFollowsTheLastAndItsWarpButtonLeavesTheFight()
+    public void InTheArenaEachStepFollowsTheLastAndItsWarpLeavesTheFightForADestinationOnly()
     {
         using (var game = Start("PlayerData.StageNumber=10", "PlayerData.MeterCount=50", "PlayerData.StageOpenedFlag10=1"))
         {
@@ -197,12 +199,13 @@ public class BossTests
             Assert.Equal("传送", Label(game, "BattleButton_R"));
             Play(game, "press BattleButton_R");
             Assert.Equal("要传送到哪里？", game.Text("WarpMainText"));
-            Play(game, "press WarpCloseButton");
+            Play(game, "press WarpCloseButton");            // closed: the same fight goes on
+            Assert.Equal(("魔神龙在观望。", 1052), (game.Text("MainText"), MonsterId(game)));
+            Assert.Equal(new[] { "BattleButton_L", "BattleButton_R" },
+                game.PressableButtons().Where(b => b.StartsWith("Battle") || b.StartsWith("Normal")));
+            Play(game, "press BattleButton_R", "tap warp 0");
             Assert.False(game.Get<BattleEvent>("GameEventManager").IsInBattle);
-            Assert.Null(game.Text("EnemyTurnText"));
-            Assert.Equal(("前进", "传送"), (Label(game, "NormalButton_L"), Label(game, "NormalButton_R")));
-            game.Restart();                                 // the fight was left for good
-            Assert.Equal("魔神斗技场 50m", game.Text("MeterText"));
+            Assert.Equal("幽暗洞窟 0m", game.Text("MeterText"));
         }
     }
 }
