@@ -499,6 +499,7 @@ public class EquipWindowController : MonoBehaviour
     {
         // お金払い
         PlayerData.GetInstance().AddGold(equipSelect.ItemInfo.EquipData.SellPrice);
+        PlayerStatus.GetInstance().ShowStatus(false);
         DropItem();
         // This replaces the drop message that DropItem just wrote.
         ShowMessage("谢谢惠顾。");

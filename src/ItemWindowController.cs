@@ -322,6 +322,7 @@ public class ItemWindowController : MonoBehaviour
     {
         // The item is used up only after its effect succeeds; every failure branch keeps it.
         DropUsedItem();
+        PlayerStatus.GetInstance().ShowStatus(false);
 
         // 無限ループ防止のためバトル中のみ
         if (battleEvent.IsInBattle) StartCloseWindowInBattle();
@@ -633,6 +634,7 @@ public class ItemWindowController : MonoBehaviour
         // Gold is added before the slot is emptied, while itemSelect still points at the item
         // being sold.
         playerData.AddGold(itemData.SellPrice);
+        PlayerStatus.GetInstance().ShowStatus(false);
         itemLoad.DropItem(itemSelect.ItemIndex);
         ResetSelectCursor(false);
         UpdateItemList();

@@ -480,6 +480,7 @@ public class ShopEvent : MonoBehaviour
 
             // ゴールドを消費する
             playerData.MinusGold(this.itemLoad._ItemStatus.GetItemData(itemSelect.ItemId).ItemPrice);
+            _PlayerStatus.ShowStatus(false);
 
             // リストから削除する
             this.listItemId[this.itemSelect.ItemIndex] = 0;
@@ -508,6 +509,7 @@ public class ShopEvent : MonoBehaviour
 
             // ゴールドを消費する
             playerData.MinusGold(equipLoad._EquipStatus.GetItemData(equipSelect.ItemInfo.Id).EquipPrice);
+            _PlayerStatus.ShowStatus(false);
 
             // リストから削除する
             this.listEquipId[equipSelect.ItemIndex] = null;

@@ -154,6 +154,7 @@ public class EventAndWindowTests
             Assert.Equal("谢谢惠顾。", h.Text("ShopText"));
             Assert.Equal(new[] { 1, item.ItemID }, items.ListItem);
             Assert.Equal(0, h.Scene.ShopItemCells[0].GetComponent<ItemSelect>().ItemId);
+            Assert.Contains("\n" + (1000 - item.ItemPrice) + "G ", h.Text("StatusText"));     // at once, the shop still open
 
             EquipItemInfo piece = h.Scene.ShopEquipCells[0].GetComponent<EquipSelect>().ItemInfo;
             Assert.Null(h.Tap("shopequip", 0));
@@ -175,6 +176,7 @@ public class EventAndWindowTests
             Assert.Equal("谢谢惠顾。", h.Text("EquipMainText"));
             Assert.Equal(new[] { piece }, equips.ListItem);
             Assert.Equal(gold + 4 + 18, p.GoldCount);
+            Assert.Contains("\n" + (gold + 4 + 18) + "G ", h.Text("StatusText"));
 
             Assert.Null(h.Press("ItemButton"));
             Assert.Null(h.Press("ShopButton_R"));
