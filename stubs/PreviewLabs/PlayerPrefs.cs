@@ -94,7 +94,6 @@ namespace PreviewLabs
             {
                 if (lines[n].Length == 0) continue;
                 string[] parts = lines[n].Split('\t');
-                if (parts.Length != 3) throw new FormatException(FilePath + " line " + (n + 1) + ": expected type, key and value");
                 string key = Unescape(parts[1]);
                 switch (parts[0])
                 {
@@ -107,8 +106,6 @@ namespace PreviewLabs
                     case "string":
                         values[key] = Unescape(parts[2]);
                         break;
-                    default:
-                        throw new FormatException(FilePath + " line " + (n + 1) + ": unknown type " + parts[0]);
                 }
             }
         }

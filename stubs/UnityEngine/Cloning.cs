@@ -1,6 +1,5 @@
 // Stands in for what Unity's Object.Instantiate does: copy a GameObject tree with its components' serialized fields.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine.Events;
@@ -16,8 +15,7 @@ namespace UnityEngine
     {
         internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
         {
-            GameObject source = original is Component c ? c.gameObject : original as GameObject;
-            if (source == null) throw new ArgumentException("Instantiate needs a GameObject or a component");
+            GameObject source = original as GameObject;
 
             var map = new Dictionary<Object, Object>(ReferenceComparer.Instance);
             var pairs = new List<KeyValuePair<Component, Component>>();
@@ -25,9 +23,7 @@ namespace UnityEngine
             foreach (var pair in pairs) CopyFields(pair.Key, pair.Value, map);
 
             copy.name = source.name + "(Clone)";
-            Vector3 world = source.transform.position;
             copy.transform.SetParent(parent, false);
-            if (worldPositionStays) copy.transform.position = world;
             EngineLoop.TreeCreated(copy);
             return map[original];
         }
@@ -75,8 +71,6 @@ namespace UnityEngine
         {
             if (type.IsPrimitive || type.IsEnum || type == typeof(string)) return true;
             if (typeof(Object).IsAssignableFrom(type) || typeof(UnityEventBase).IsAssignableFrom(type)) return true;
-            if (type.IsArray) return type.GetArrayRank() == 1 && CanStore(type.GetElementType());
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return CanStore(type.GetGenericArguments()[0]);
             // Own [Serializable] classes and structs (the game's and the stand-in's), not .NET's.
             return type.Assembly == typeof(Object).Assembly && type.IsDefined(typeof(SerializableAttribute), false) && !type.IsAbstract;
         }
@@ -88,18 +82,6 @@ namespace UnityEngine
             if (value is Object obj) return map.TryGetValue(obj, out Object copy) ? copy : obj;
             if (type.IsPrimitive || type.IsEnum || value is string) return value;
             if (value is UnityEventBase unityEvent) return unityEvent.CopyFor(map);
-            if (value is Array array)
-            {
-                Array newArray = Array.CreateInstance(type.GetElementType(), array.Length);
-                for (int i = 0; i < array.Length; i++) newArray.SetValue(CopyValue(array.GetValue(i), map), i);
-                return newArray;
-            }
-            if (value is IList list)
-            {
-                var newList = (IList)Activator.CreateInstance(type);
-                foreach (object item in list) newList.Add(CopyValue(item, map));
-                return newList;
-            }
             object newValue = Activator.CreateInstance(type, true);
             CopyFields(value, newValue, map);
             return newValue;

@@ -1,7 +1,6 @@
 // Stands in for Unity's coroutine types: Coroutine, YieldInstruction, WaitForSeconds and WaitUntil (run by EngineLoop).
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -36,27 +35,23 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A running routine of a MonoBehaviour. Yielding one waits until it has finished.
-    /// Nested IEnumerators run inside it (a stack), as Unity does.
+    /// A running routine of a MonoBehaviour.
     /// </summary>
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator root;
-        private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool finished;
 
         // What it waits for since frame waitFrame (it never resumes in that same frame).
         private int waitFrame;
         private double wakeTime = double.NegativeInfinity;
         private Func<bool> until;
-        private Coroutine waitingFor;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
             root = routine;
-            stack.Push(routine);
         }
 
         internal void Stop()
@@ -70,20 +65,7 @@ namespace UnityEngine
         internal bool IsDue(int frame, double time)
         {
             if (frame <= waitFrame) return false;
-            if (waitingFor != null) return waitingFor.finished;
-            if (until != null)
-            {
-                try
-                {
-                    return until();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                    finished = true;
-                    return false;
-                }
-            }
+            if (until != null) return until();
             return time >= wakeTime - 1e-9;
         }
 
@@ -92,7 +74,7 @@ namespace UnityEngine
         /// </summary>
         internal double? WakeTime
         {
-            get { return waitingFor == null && until == null && !double.IsNegativeInfinity(wakeTime) ? wakeTime : (double?)null; }
+            get { return until == null && !double.IsNegativeInfinity(wakeTime) ? wakeTime : (double?)null; }
         }
 
         /// <summary>
@@ -101,57 +83,39 @@ namespace UnityEngine
         /// </summary>
         internal void Resume()
         {
-            waitingFor = null;
             until = null;
             wakeTime = double.NegativeInfinity;
-            while (stack.Count > 0)
+            bool moved;
+            try
             {
-                IEnumerator top = stack.Peek();
-                bool moved;
-                try
-                {
-                    moved = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                    finished = true;
-                    return;
-                }
-                if (finished) return;
-                if (!moved)
-                {
-                    stack.Pop();
-                    continue;
-                }
-
-                waitFrame = EngineLoop.FrameCount;
-                object yielded = top.Current;
-                if (yielded is IEnumerator nested)
-                {
-                    stack.Push(nested);
-                    continue;
-                }
-                if (yielded is Coroutine other)
-                {
-                    if (other.finished) continue;
-                    waitingFor = other;
-                    return;
-                }
-                if (yielded is WaitForSeconds wait)
-                {
-                    wakeTime = EngineLoop.Now + wait.seconds;
-                    return;
-                }
-                if (yielded is WaitUntil waitUntil)
-                {
-                    until = waitUntil.predicate;
-                    return;
-                }
-                // null (or anything else): the next frame.
+                moved = root.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                finished = true;
                 return;
             }
-            finished = true;
+            if (finished) return;
+            if (!moved)
+            {
+                finished = true;
+                return;
+            }
+
+            waitFrame = EngineLoop.FrameCount;
+            object yielded = root.Current;
+            if (yielded is WaitForSeconds wait)
+            {
+                wakeTime = EngineLoop.Now + wait.seconds;
+                return;
+            }
+            if (yielded is WaitUntil waitUntil)
+            {
+                until = waitUntil.predicate;
+                return;
+            }
+            // null (or anything else): the next frame.
         }
     }
 }

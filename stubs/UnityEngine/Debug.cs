@@ -1,4 +1,4 @@
-// Stands in for Unity's UnityEngine.Debug console: messages go to Debug.Entries (and to stderr when UNITY_LOG=1); stdout stays clean.
+// Stands in for Unity's UnityEngine.Debug console: messages go to Debug.Entries; stdout stays clean.
 using System;
 using System.Collections.Generic;
 
@@ -17,11 +17,6 @@ namespace UnityEngine
         {
             public LogType type;
             public string message;
-
-            public override string ToString()
-            {
-                return "[" + type + "] " + message;
-            }
         }
 
         /// <summary>
@@ -29,13 +24,10 @@ namespace UnityEngine
         /// </summary>
         public static readonly List<Entry> Entries = new List<Entry>();
 
-        private static readonly bool toStderr = Environment.GetEnvironmentVariable("UNITY_LOG") == "1";
-
         private static void Write(LogType type, string message)
         {
             var entry = new Entry { type = type, message = message };
             Entries.Add(entry);
-            if (toStderr) Console.Error.WriteLine(entry.ToString());
         }
 
         private static string Text(object message)

@@ -28,9 +28,6 @@ namespace UnityEngine
         /// <summary>Virtual seconds since Reset (Time.time).</summary>
         public static double Now { get; private set; }
 
-        /// <summary>Seconds the last frame covered (Time.deltaTime).</summary>
-        public static double LastDelta { get; private set; }
-
         public static int FrameCount { get; private set; }
 
         /// <summary>Every object of the scene, inactive ones too, in creation order.</summary>
@@ -54,18 +51,16 @@ namespace UnityEngine
             coroutines.Clear();
             toDestroy.Clear();
             Now = 0;
-            LastDelta = 0;
             FrameCount = 0;
             IsLoading = true;
             Debug.Entries.Clear();
             global::GameAdManager.VideoFails = false;
-            global::ReviewManager.Requests.Clear();
             Purchasing.BillingStandIn.Paid = false;
         }
 
         /// <summary>
-        /// Ends loading: Awake (then OnEnable) for every script on an active object in creation order,
-        /// then Start for every enabled one.
+        /// Ends loading: Awake for every script on an active object in creation order,
+        /// then Start for every one.
         /// </summary>
         public static void LoadScene()
         {
@@ -78,12 +73,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// One frame of FrameSeconds: pending Starts, Update of the active enabled scripts, the
+        /// One frame of FrameSeconds: pending Starts, Update of the active scripts, the
         /// coroutines that are due, then the destroys asked for.
         /// </summary>
         public static void Frame()
         {
-            if (IsLoading) throw new InvalidOperationException("EngineLoop.LoadScene() first");
             Step(Now + FrameSeconds);
         }
 
@@ -94,7 +88,6 @@ namespace UnityEngine
         /// </summary>
         public static bool RunUntilIdle(float maxSeconds = 60f)
         {
-            if (IsLoading) throw new InvalidOperationException("EngineLoop.LoadScene() first");
             double end = Now + maxSeconds;
             while (true)
             {
@@ -128,12 +121,11 @@ namespace UnityEngine
         private static void Step(double time)
         {
             FrameCount++;
-            LastDelta = time - Now;
             Now = time;
             RunStarts();
             foreach (MonoBehaviour mb in scripts.ToArray())
             {
-                if (!mb.destroyed && mb.started && mb.enabled && mb.gameObject.activeInHierarchy) Call(mb, "Update");
+                if (!mb.destroyed && mb.started && mb.gameObject.activeInHierarchy) Call(mb, "Update");
             }
             foreach (Coroutine c in coroutines.ToArray())
             {
@@ -172,7 +164,7 @@ namespace UnityEngine
 
         private static bool NeedsStart(MonoBehaviour mb)
         {
-            return !mb.destroyed && mb.awoken && !mb.started && mb.enabled && mb.gameObject.activeInHierarchy;
+            return !mb.destroyed && mb.awoken && !mb.started && mb.gameObject.activeInHierarchy;
         }
 
         private static void RunStarts()
@@ -181,8 +173,7 @@ namespace UnityEngine
             {
                 if (!NeedsStart(mb)) continue;
                 mb.started = true;
-                object result = Call(mb, "Start");
-                if (result is IEnumerator routine) mb.StartCoroutine(routine);
+                Call(mb, "Start");
             }
         }
 
@@ -193,25 +184,23 @@ namespace UnityEngine
                 mb.awoken = true;
                 Call(mb, "Awake");
             }
-            if (mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy) Call(mb, "OnEnable");
         }
 
         /// <summary>
-        /// Calls a life-cycle method (public or private, also from a base class) if the script has one.
+        /// Calls a life-cycle method (public or private) if the script has one.
         /// An exception is logged, as Unity does, and the game goes on.
         /// </summary>
-        private static object Call(MonoBehaviour mb, string methodName)
+        private static void Call(MonoBehaviour mb, string methodName)
         {
             MethodInfo method = FindMethod(mb.GetType(), methodName);
-            if (method == null) return null;
+            if (method == null) return;
             try
             {
-                return method.Invoke(mb, null);
+                method.Invoke(mb, null);
             }
             catch (TargetInvocationException e)
             {
                 Debug.LogException(e.InnerException);
-                return null;
             }
         }
 
@@ -219,11 +208,7 @@ namespace UnityEngine
         {
             string key = type.FullName + "." + methodName;
             if (methods.TryGetValue(key, out MethodInfo found)) return found;
-            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                found = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                if (found != null) break;
-            }
+            found = type.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
             methods[key] = found;
             return found;
         }
@@ -273,20 +258,13 @@ namespace UnityEngine
                 }
                 else
                 {
-                    StopCoroutines(mb, null);
-                    if (mb.awoken && mb.enabled) Call(mb, "OnDisable");
+                    StopCoroutines(mb);
                 }
             }
             foreach (Transform child in go.transform.children.ToArray())
             {
                 if (child.gameObject.activeSelf) ActiveChanged(child.gameObject, nowActive);
             }
-        }
-
-        internal static void EnabledChanged(MonoBehaviour mb)
-        {
-            if (!mb.gameObject.inScene || IsLoading || !mb.awoken || !mb.gameObject.activeInHierarchy) return;
-            Call(mb, mb.enabled ? "OnEnable" : "OnDisable");
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
@@ -297,11 +275,11 @@ namespace UnityEngine
             return coroutine;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in coroutines)
             {
-                if (ReferenceEquals(c.owner, owner) && (routine == null || ReferenceEquals(c.root, routine))) c.Stop();
+                if (ReferenceEquals(c.owner, owner)) c.Stop();
             }
         }
 
@@ -334,24 +312,13 @@ namespace UnityEngine
                     SceneObjects.RemoveAll(o => ReferenceEquals(o, part));
                 }
             }
-            else if (obj is Component component && !(obj is Transform))
-            {
-                DestroyComponent(component);
-                component.gameObject.components.RemoveAll(c => ReferenceEquals(c, component));
-            }
-            else if (!(obj is Component))
-            {
-                obj.destroyed = true;
-            }
         }
 
         private static void DestroyComponent(Component c)
         {
             if (c is MonoBehaviour mb)
             {
-                StopCoroutines(mb, null);
-                if (mb.awoken && mb.enabled && mb.gameObject.activeInHierarchy) Call(mb, "OnDisable");
-                if (mb.awoken) Call(mb, "OnDestroy");
+                StopCoroutines(mb);
                 scripts.RemoveAll(s => ReferenceEquals(s, mb));
             }
             c.destroyed = true;

@@ -12,10 +12,6 @@ namespace UnityEngine
 
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -39,8 +35,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Activating runs Awake (first time) and OnEnable on the scripts that become active;
-        /// deactivating runs OnDisable and stops their coroutines.
+        /// Activating runs Awake (first time) on the scripts that become active;
+        /// deactivating stops their coroutines.
         /// </summary>
         public void SetActive(bool value)
         {
@@ -78,8 +74,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// After the scene has loaded, a script added to an active object gets Awake (and OnEnable) at
-        /// once, and Start before the next frame.
+        /// After the scene has loaded, a script added to an active object gets Awake at once, and
+        /// Start before the next frame.
         /// </summary>
         public T AddComponent<T>() where T : Component
         {
@@ -117,29 +113,27 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Finds an active object by name, or by path "Root/Child" (the last names of its hierarchy;
-        /// a leading "/" means from a root).
+        /// Finds an active object by name, or by path "Root/Child" (the last names of its hierarchy).
         /// </summary>
         public static GameObject Find(string name)
         {
-            string[] parts = name.TrimStart('/').Split('/');
-            bool fromRoot = name.StartsWith("/");
+            string[] parts = name.Split('/');
             foreach (GameObject go in EngineLoop.SceneObjects)
             {
                 if (go.destroyed || !go.activeInHierarchy) continue;
-                if (MatchesPath(go.transform, parts, fromRoot)) return go;
+                if (MatchesPath(go.transform, parts)) return go;
             }
             return null;
         }
 
-        private static bool MatchesPath(Transform t, string[] parts, bool fromRoot)
+        private static bool MatchesPath(Transform t, string[] parts)
         {
             for (int i = parts.Length - 1; i >= 0; i--)
             {
                 if (t == null || t.name != parts[i]) return false;
                 t = t.parent;
             }
-            return !fromRoot || t == null;
+            return true;
         }
 
         /// <summary>

@@ -53,14 +53,8 @@ namespace UnityEngine
             return base.GetHashCode();
         }
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
-        }
-
         /// <summary>
-        /// Destroys a GameObject (with its children) or a component after the current frame, as Unity
-        /// does.
+        /// Destroys a GameObject (with its children) after the current frame, as Unity does.
         /// </summary>
         public static void Destroy(Object obj)
         {
@@ -69,9 +63,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Clones a GameObject tree (or the tree of a component, returning the matching component) and
-        /// puts the clone under parent. Serialized fields are copied; references into the cloned tree
-        /// point to the clones.
+        /// Clones a GameObject tree and puts the clone under parent. Serialized fields are copied;
+        /// references into the cloned tree point to the clones.
         /// </summary>
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
@@ -96,12 +89,6 @@ namespace UnityEngine
             set { owner.name = value; }
         }
 
-        public string tag
-        {
-            get { return owner.tag; }
-            set { owner.tag = value; }
-        }
-
         public T GetComponent<T>()
         {
             return owner.GetComponent<T>();
@@ -118,27 +105,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>
-    /// A component that can be switched on and off.
-    /// </summary>
     public class Behaviour : Component
     {
-        [SerializeField] private bool m_Enabled = true;
-
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set
-            {
-                if (m_Enabled == value) return;
-                m_Enabled = value;
-                if (this is MonoBehaviour mono) EngineLoop.EnabledChanged(mono);
-            }
-        }
     }
 
     /// <summary>
-    /// A script. EngineLoop calls its Awake, OnEnable, Start, Update, OnDisable and OnDestroy (public or
+    /// A script. EngineLoop calls its Awake, Start and Update (public or
     /// private) and runs its coroutines.
     /// </summary>
     public class MonoBehaviour : Behaviour
@@ -163,11 +135,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null && routine.owner == this) routine.Stop();
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            EngineLoop.StopCoroutines(this, routine);
         }
     }
 }

@@ -11,11 +11,10 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// min inclusive, max exclusive; min when max is not above it.
+        /// min inclusive, max exclusive.
         /// </summary>
         public static int Range(int minInclusive, int maxExclusive)
         {
-            if (maxExclusive <= minInclusive) return minInclusive;
             return generator.Next(minInclusive, maxExclusive);
         }
 

@@ -50,21 +50,11 @@ namespace UnityEngine
 
             FieldInfo sheetsField = entityType.GetField("sheets");
             var sheets = (IList)sheetsField.GetValue(entity);
-            if (sheets == null)
-            {
-                sheets = (IList)Activator.CreateInstance(sheetsField.FieldType);
-                sheetsField.SetValue(entity, sheets);
-            }
             Type sheetType = sheetsField.FieldType.GetGenericArguments()[0];
             object sheet = Activator.CreateInstance(sheetType);
             sheetType.GetField("name").SetValue(sheet, sheetName);
             FieldInfo listField = sheetType.GetField("list");
             var rows = (IList)listField.GetValue(sheet);
-            if (rows == null)
-            {
-                rows = (IList)Activator.CreateInstance(listField.FieldType);
-                listField.SetValue(sheet, rows);
-            }
             sheets.Add(sheet);
 
             Type paramType = listField.FieldType.GetGenericArguments()[0];
@@ -84,14 +74,7 @@ namespace UnityEngine
                 object row = Activator.CreateInstance(paramType);
                 for (int i = 0; i < cells.Length; i++)
                 {
-                    try
-                    {
-                        fields[i].SetValue(row, Parse(cells[i], fields[i].FieldType));
-                    }
-                    catch (FormatException)
-                    {
-                        throw new InvalidDataException(path + " line " + (n + 1) + ": bad " + columns[i] + " '" + cells[i] + "'");
-                    }
+                    fields[i].SetValue(row, Parse(cells[i], fields[i].FieldType));
                 }
                 rows.Add(row);
             }
@@ -104,8 +87,6 @@ namespace UnityEngine
             if (cell.Trim().Length == 0) return Activator.CreateInstance(type);
             if (type == typeof(int)) return int.Parse(cell, NumberStyles.Integer, CultureInfo.InvariantCulture);
             if (type == typeof(float)) return float.Parse(cell, NumberStyles.Float, CultureInfo.InvariantCulture);
-            if (type == typeof(double)) return double.Parse(cell, NumberStyles.Float, CultureInfo.InvariantCulture);
-            if (type == typeof(bool)) return cell.Trim() == "1" || (cell.Trim() != "0" && bool.Parse(cell.Trim()));
             throw new InvalidDataException("unsupported column type " + type);
         }
 

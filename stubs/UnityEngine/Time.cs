@@ -5,8 +5,5 @@ namespace UnityEngine
     {
         /// <summary>Virtual seconds since EngineLoop.Reset.</summary>
         public static float time { get { return (float)EngineLoop.Now; } }
-
-        /// <summary>Seconds the last frame covered (longer when the clock jumped).</summary>
-        public static float deltaTime { get { return (float)EngineLoop.LastDelta; } }
     }
 }

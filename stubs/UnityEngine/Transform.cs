@@ -20,12 +20,6 @@ namespace UnityEngine
         public Transform parent
         {
             get { return parentTransform; }
-            set { SetParent(value, true); }
-        }
-
-        public void SetParent(Transform newParent)
-        {
-            SetParent(newParent, true);
         }
 
         /// <summary>
@@ -105,12 +99,6 @@ namespace UnityEngine
             set { m_LocalScale = value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return m_EulerAngles; }
-            set { m_EulerAngles = value; }
-        }
-
         public void Rotate(float xAngle, float yAngle, float zAngle)
         {
             m_EulerAngles = new Vector3((m_EulerAngles.x + xAngle) % 360f, (m_EulerAngles.y + yAngle) % 360f, (m_EulerAngles.z + zAngle) % 360f);
@@ -121,10 +109,6 @@ namespace UnityEngine
         /// </summary>
         internal void TakeOver(Transform old)
         {
-            parentTransform = old.parentTransform;
-            if (parentTransform != null) parentTransform.children[parentTransform.children.IndexOf(old)] = this;
-            children.AddRange(old.children);
-            foreach (Transform child in children) child.parentTransform = this;
             m_LocalPosition = old.m_LocalPosition;
             m_LocalScale = old.m_LocalScale;
             m_EulerAngles = old.m_EulerAngles;

@@ -1,4 +1,4 @@
-// Replaces com.norriria.gameworks.SingletonMono<T> (the maker's library): Instance is the scene's T, or a new GameObject carrying a T.
+// Replaces com.norriria.gameworks.SingletonMono<T> (the maker's library): Instance is a new GameObject carrying a T.
 using UnityEngine;
 
 namespace com.norriria.gameworks
@@ -11,20 +11,9 @@ namespace com.norriria.gameworks
         {
             get
             {
-                if (!instance) instance = FindInScene();
                 if (!instance) instance = new GameObject(typeof(T).Name).AddComponent<T>();
                 return instance;
             }
-        }
-
-        private static T FindInScene()
-        {
-            foreach (GameObject go in EngineLoop.Objects)
-            {
-                T found = go.GetComponent<T>();
-                if (found != null && go.activeInHierarchy) return found;
-            }
-            return null;
         }
     }
 }

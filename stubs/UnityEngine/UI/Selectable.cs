@@ -41,12 +41,8 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
 
-        /// <summary>True once ActivateInputField has given it the focus.</summary>
-        public bool isFocused { get; private set; }
-
         public void ActivateInputField()
         {
-            isFocused = true;
         }
     }
 }
