@@ -77,7 +77,7 @@ public sealed class GameSession : IDisposable
     void Settle()
     {
         RunNotingMessages();
-        for (int loads = 0; requestedScene != null; loads++)
+        while (requestedScene != null)
         {
             string name = requestedScene;
             requestedScene = null;
@@ -86,19 +86,12 @@ public sealed class GameSession : IDisposable
             {
                 notes.Add(string.Format("scene {0} is not part of this code: GameScene is loaded again", name));
             }
-            if (loads == MaxLoadsAtOnce)
-            {
-                notes.Add("the scene asks for another scene each time it loads: stopped here");
-                break;
-            }
             PreviewLabs.PlayerPrefs.Flush();
             LoadGameScene();
             RunNotingMessages();
         }
         CollectLog();
     }
-
-    const int MaxLoadsAtOnce = 3;
 
     // Runs until idle a quarter second at a time, keeping the messages that went by on the way.
     void RunNotingMessages()

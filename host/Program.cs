@@ -5,7 +5,6 @@ using System.Text;
 /// <summary>
 /// The start: builds GameScene, then reads input words line by line (typed or piped) until
 /// "quit" or the end of the input, showing the screen after each.
-///   dotnet run --project host -- --save ./save --seed 1
 /// </summary>
 static class Program
 {

@@ -26,9 +26,7 @@ public enum ScreenArea
 
 /// <summary>
 /// The one rule for input: a button, cell, card or field takes a touch only if it is active in
-/// the hierarchy (a button also interactable) and no active raycast-blocking panel covering its
-/// area is drawn above it. Draw order is Unity's: roots in scene order, then depth first, later
-/// siblings on top. A panel covers only the areas given here; its own children lie above it.
+/// the hierarchy and no active raycast-blocking panel covering its area is drawn above it.
 /// </summary>
 public static class ScreenAreas
 {

@@ -5,11 +5,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
-/// The battle's hand of five cards: the objects tagged card0 to card4, each with CardStatus, an
-/// Image for the card picture and a child Text for its name and level. A card dragged onto the
-/// monster is used and a card dropped on one of the same effect and level merges into the next
-/// level; either way its slot is dealt again. Lives on the CardManager object with SkillLoad and
-/// CardAction.
+/// The battle's hand of five cards (the objects tagged card0 to card4). A card dragged onto the
+/// monster is used, one dropped on a card of the same effect and level merges one level up.
 /// </summary>
 public class CardManager : MonoBehaviour
 {
@@ -61,22 +58,13 @@ public class CardManager : MonoBehaviour
         playerData = PlayerData.GetInstance();
         soundManager = SoundManager.GetInstance();
 
-        // The cards are found while all are shown; an empty slot is hidden later, so CardAction is
-        // handed the objects rather than finding them by tag itself.
         for (int i = 0; i < CardCount; i++)
         {
             cards[i] = GameObject.FindGameObjectWithTag("card" + i);
             cardStatus[i] = cards[i].GetComponent<CardStatus>();
         }
-        cardAction.card1 = cards[0];
-        cardAction.card2 = cards[1];
-        cardAction.card3 = cards[2];
-        cardAction.card4 = cards[3];
-        cardAction.card5 = cards[4];
         cardAction.Getcardposition();
 
-        // Loaded here rather than in Start, so the hand is in place before any Start (the
-        // tutorial's Backup, the battle restore) touches it.
         Load();
     }
 

@@ -3,9 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The window shown at the goal of the last stages and of the arena, in place of the normal
-/// buttons: the way on is the warp. Its item button lets the player sort the bag first (the window
-/// comes back when that item window closes); its warp button opens the warp window over it, and
-/// the clear screen ends when the player warps away.
+/// buttons: the way on is the warp.
 /// </summary>
 public class ClearWindowController : MonoBehaviour
 {

@@ -2,8 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// One piece of equipment the player has: its table row and the attack the blacksmith added.
-/// The plus is attack points: "短剑+3" has EquipAtk + 3. Only weapons are forged, each time by
-/// half the row's attack (at least 1), up to three times the row's attack.
+/// The plus is attack points: "短剑+3" has EquipAtk + 3.
 /// </summary>
 public class EquipItemInfo
 {

@@ -3,8 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Equipment worn (six cells) and carried (the bag), the piece on show in a treasure or drop,
-/// and their save. Saved as "EquipLoad.EquipSlot" (six "id:plus", 0 for an empty cell) and
-/// "EquipLoad.ListItem" ("id:plus" per bag piece), comma separated.
+/// and their save ("id:plus" per piece, comma separated).
 /// </summary>
 public class EquipLoad : MonoBehaviour
 {
@@ -66,16 +65,8 @@ public class EquipLoad : MonoBehaviour
         Load();
     }
 
-    void Update()
-    {
-    }
-
     #region save
 
-    /// <summary>
-    /// Without a PreviewLabs key the old Unity PlayerPrefs is read and written back, as
-    /// NormalEvent.Load does. A new save wears the starting weapon and carries nothing.
-    /// </summary>
     private void Load()
     {
         if (!PreviewLabs.PlayerPrefs.HasKey(KEY_EQUIP_SLOT))
@@ -91,23 +82,12 @@ public class EquipLoad : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// isFlush also writes the store's file (PlayerData.Save flushes after it anyway).
-    /// </summary>
     public void Save(bool isFlush)
     {
         PreviewLabs.PlayerPrefs.SetString(KEY_EQUIP_SLOT, GetEquipSlotString());
         PreviewLabs.PlayerPrefs.SetString(KEY_LIST_ITEM, ToSaveString(ListItem));
-        if (isFlush)
-        {
-            PreviewLabs.PlayerPrefs.Flush();
-        }
     }
 
-    /// <summary>
-    /// Kept in the store, not only in memory: the tutorial's turns save its own gear, and a
-    /// reload in the middle of it must still get the real gear back at Restore.
-    /// </summary>
     public void Backup()
     {
         PreviewLabs.PlayerPrefs.SetString(KEY_BACKUP_EQUIP_SLOT, GetEquipSlotString());
@@ -172,12 +152,7 @@ public class EquipLoad : MonoBehaviour
         int id = int.Parse(pair[0]);
         if (id == 0) return null;
         EquipData data = GetEquipData(id);
-        if (data == null)
-        {
-            Debug.LogError("Invalidate EquipID:" + id);
-            return null;
-        }
-        return new EquipItemInfo(data, pair.Length > 1 ? int.Parse(pair[1]) : 0);
+        return new EquipItemInfo(data, int.Parse(pair[1]));
     }
 
     #endregion

@@ -39,14 +39,6 @@ public class ItemLoad : MonoBehaviour
         Load();
     }
 
-    void Update()
-    {
-    }
-
-    /// <summary>
-    /// Without a PreviewLabs key the old Unity PlayerPrefs is read (empty bag if absent) and
-    /// written back, as NormalEvent.Load does.
-    /// </summary>
     private void Load()
     {
         if (!PreviewLabs.PlayerPrefs.HasKey(KEY_LIST_ITEM))
@@ -135,10 +127,6 @@ public class ItemLoad : MonoBehaviour
         ListItem = new List<int> { tutorialItemId };
     }
 
-    /// <summary>
-    /// The real bag is kept in the store (not only in memory): the tutorial's turns save its own
-    /// bag, and a reload in the middle of it must still get the real one back at Restore.
-    /// </summary>
     public void Backup()
     {
         PreviewLabs.PlayerPrefs.SetString(KEY_BACKUP_LIST_ITEM, string.Join(",", ListItem));

@@ -2,8 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The player's state and rules: progress through the stages, level and stats, money, ailments
-/// and the battle buffs. Lives on the "PlayerData" object beside GrowthTypeStatus. Loads its keys
-/// ("PlayerData.xxx" in PreviewLabs.PlayerPrefs) in Awake.
+/// and the battle buffs.
 /// </summary>
 public class PlayerData : MonoBehaviour
 {
@@ -662,11 +661,6 @@ public class PlayerData : MonoBehaviour
     #endregion
 
     #region 保存
-    /// <summary>
-    /// Writes the player's keys; with isLoad also the items, the equipment and the cards. Then the
-    /// store is written to its file. While the tutorial plays the player's keys keep the real state
-    /// (Restore reads them back when the tutorial was resumed after a restart).
-    /// </summary>
     public void Save(bool isLoad)
     {
         TutorialController tutorial = TutorialController.GetInstance();
@@ -678,7 +672,7 @@ public class PlayerData : MonoBehaviour
         {
             itemLoad.Save();
             equipLoad.Save(true);
-            CardManager.GetInstance()?.Save();
+            CardManager.GetInstance().Save();
         }
         PreviewLabs.PlayerPrefs.Flush();
     }
@@ -726,11 +720,6 @@ public class PlayerData : MonoBehaviour
         PreviewLabs.PlayerPrefs.SetInt(KEY_GUARD_TURN, data.GuardTurn);
     }
 
-    /// <summary>
-    /// Reads the keys; when the store has none yet they come from Unity's PlayerPrefs (the old
-    /// store) and are written back, as NormalEvent.Load does. Absent keys give a new save: stage 1,
-    /// meter 0, Lv 1, full HP.
-    /// </summary>
     void Load()
     {
         bool isOld = !PreviewLabs.PlayerPrefs.HasKey(KEY_STAGE_NUMBER);
@@ -809,10 +798,6 @@ public class PlayerData : MonoBehaviour
         ResetBattleParameter();
     }
 
-    /// <summary>
-    /// Puts the state kept by Backup back. Without a Backup in this session (the tutorial resumed
-    /// after a restart) the real state is read back from the store, which Save left untouched.
-    /// </summary>
     public void Restore()
     {
         if (backup == null)

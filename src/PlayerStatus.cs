@@ -5,7 +5,6 @@ using UnityEngine.UI;
 /// <summary>
 /// The player's totals (base stats from PlayerData, worn equipment, the battle's skill buffs and
 /// stone) and the status texts: the always-shown line, the status window and the stage meter.
-/// Lives on the "PlayerStatus" object.
 /// </summary>
 public class PlayerStatus : MonoBehaviour
 {

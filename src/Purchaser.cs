@@ -50,18 +50,6 @@ public class Purchaser : MonoBehaviour
         {
             case PurchaseFailureReason.PurchasingUnavailable:
                 return "当前无法进行购买。请确认设备的购买设置。";
-            case PurchaseFailureReason.ExistingPurchasePending:
-                return "上一次购买仍在处理中。请稍后再试。";
-            case PurchaseFailureReason.ProductUnavailable:
-                return "该商品目前无法购买。";
-            case PurchaseFailureReason.SignatureInvalid:
-                return "购买信息验证失败。";
-            case PurchaseFailureReason.UserCancelled:
-                return "购买已取消。";
-            case PurchaseFailureReason.PaymentDeclined:
-                return "付款未能完成。";
-            case PurchaseFailureReason.DuplicateTransaction:
-                return "该交易已处理过。";
             default:
                 return "发生未知错误。请稍后再试。";
         }

@@ -6,8 +6,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Fades the whole screen to black and back over a full-screen Image, and moves between scenes
-/// behind a fade. Lives on the "SceneFadeManager" object, which stays active; the fade image is
-/// shown only while it is not clear.
+/// behind a fade.
 /// </summary>
 public class SceneFadeManager : MonoBehaviour
 {

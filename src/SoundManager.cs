@@ -3,9 +3,8 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Plays the sound effects and the background music. Lives on the "SoundManager" object: the
-/// music plays through the AudioSource beside it, the effects through GameManager's audioSource.
-/// Clips are loaded from Resources/Sounds/SE and Resources/Sounds/BGM by the enum names.
+/// Plays the sound effects and the background music. Clips are loaded from Resources/Sounds/SE
+/// and Resources/Sounds/BGM by the enum names.
 /// </summary>
 public class SoundManager : MonoBehaviour
 {

@@ -5,8 +5,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// A frame animation on the Image of its own object: frames are the sprites imagePath + "01",
-/// "02", ... up to frameCount, each shown for secondsPerFrame. A looping one runs until
-/// StopAnimation; any other fires onFinished after its last frame.
+/// "02", ... up to frameCount, each shown for secondsPerFrame.
 /// </summary>
 public class SpriteAnimation : MonoBehaviour
 {

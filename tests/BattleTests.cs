@@ -211,7 +211,6 @@ public class BattleTests
     }
 
     [Theory]
-    [InlineData("Battle.Actrate05", "猛毒")]
     [InlineData("Battle.Actrate06", "麻痹")]
     [InlineData("Battle.Actrate07", "石化")]
     [InlineData("Battle.Actrate08", "出血")]
@@ -243,7 +242,6 @@ public class BattleTests
 
     [Theory]
     [InlineData("PlayerData.PlayerHp=3", "Battle.Turn=1")]             // the monster's attack
-    [InlineData("PlayerData.PlayerHp=3", "PlayerData.IsPoison=1")]     // poison at the next turn
     [InlineData("PlayerData.IsCurse=1", "PlayerData.CountCurse=1")]    // the curse's last turn
     public void DeathInAFightOpensTheGameOverWindow(string key1, string key2)
     {

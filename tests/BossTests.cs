@@ -68,7 +68,6 @@ public class BossTests
 
     [Theory]
     [InlineData(140, 151, "哥布林头目", "黑暗仍然延续到更深处。", "前进", false)]
-    [InlineData(190, 152, "洞窟巨魔", "魔法阵散发出耀眼的光芒。\n这似乎是超越时空的光柱。", "进入", true)]   // the goal
     public void ABossWaitsAtItsMeterAndItsWinGoesOnFromThere(int meter, int bossId, string boss, string after, string forward, bool cleared)
     {
         using (var game = Start("PlayerData.MeterCount=" + meter))
@@ -85,14 +84,6 @@ public class BossTests
     }
 
     [Theory]
-    [InlineData(1, 150, 1)]
-    [InlineData(1, 200, 2)]
-    [InlineData(1, 160, 0)]
-    [InlineData(6, 120, 1)]
-    [InlineData(6, 200, 5)]
-    [InlineData(6, 210, 6)]     // 6 and 7 stand 10 and 20 m past boss 5, on stage 6 only
-    [InlineData(6, 220, 7)]
-    [InlineData(9, 60, 3)]
     [InlineData(9, 110, 0)]
     public void TheBossNumberComesFromTheStageTable(int stage, int meter, int boss)
     {

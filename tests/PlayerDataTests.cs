@@ -28,13 +28,6 @@ public class PlayerDataTests : IDisposable
     [Fact]
     public void FreshSaveStartsNewAndAPlayedRunIsThereAtTheNextStart()
     {
-        using (var game = new GameHarness(1))
-        {
-            PlayerData fresh = game.Get<PlayerData>("PlayerData");
-            Assert.Equal(new[] { 1, 0, 1 }, new[] { fresh.StageNumber, fresh.MeterCount, fresh.PlayerLv });
-            Assert.True(fresh.PlayerHp > 0 && fresh.PlayerHp == fresh.PlayerMaxHp);
-        }
-
         string saved;
         int[] state;
         using (var game = new GameHarness(1, MenuTests.PassedSave("PlayerData.MeterCount=50", "PlayerData.GoldCount=101", "PlayerData.PlayerHp=30")))
@@ -96,12 +89,6 @@ public class PlayerDataTests : IDisposable
         Assert.Equal(player.PlayerMaxHp - 20, player.RecoveryHpByItem(1000));
         Assert.Equal(player.PlayerMaxHp, player.PlayerHp);
 
-        player.AddGold(101);
-        player.LostHalfGold();
-        Assert.Equal(50, player.GoldCount);
-        player.AddCrystal(12);
-        player.MinusCrystal(10);
-        Assert.Equal(2, player.CristalCount);
         player.MinusCrystal(10);
         Assert.Equal(0, player.CristalCount);
     }

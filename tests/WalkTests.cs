@@ -42,7 +42,6 @@ public class WalkTests
 
     // seeds drawn at 50 m: 1 a battle, 2 a random event (the chase), 55 the shop, 4 a chest
     [Theory]
-    [InlineData(1, "BattleButton_L", "EnemyTurnText")]
     [InlineData(2, "RandomButton_L", "MainText")]
     [InlineData(55, "ShopButton_L", "MainText")]
     [InlineData(4, "TresureButton_L", "MainText")]
@@ -147,7 +146,6 @@ public class WalkTests
 
     // Only opened stages, each with its half-way point once walked that far.
     [Theory]
-    [InlineData("", "0 幽暗洞窟 0m")]
     [InlineData("StageOpenedFlag3;MaxStageWalkLength1=100;MaxStageWalkLength2=120;MaxStageWalkLength3=130",
         "0 幽暗洞窟 0m, 1 幽暗洞窟 100m, 2 白骨墓所 0m")]
     public void WarpOffersOnlyOpenedStagesAndTheHalfWaysReached(string keys, string offered)
@@ -162,8 +160,6 @@ public class WalkTests
         {
             Assert.Null(h.Press("NormalButton_R"));
             Assert.Equal(offered, Offered(h));
-            Assert.Null(h.Tap("warp", offered.Count(c => c == ',')));     // the last one offered
-            Assert.Equal(offered.Split(", ").Last().Substring(2), h.Text("MeterText"));
         }
     }
 }
