@@ -114,6 +114,10 @@ public static class ScreenAreas
         ["BattleButton_R"] = ScreenArea.Right,
         ["ItemGetButton"] = ScreenArea.Left,
         ["TresureCancelButton"] = ScreenArea.Right,
+        ["ItemConfirmButton_L"] = ScreenArea.Left,
+        ["ItemConfirmButton_R"] = ScreenArea.Right,
+        ["EquipConfirmButton_L"] = ScreenArea.Left,
+        ["EquipConfirmButton_R"] = ScreenArea.Right,
         // over the whole screen
         ["OptionWindow"] = ScreenArea.All,
         ["DialogWindow"] = ScreenArea.All,

@@ -345,6 +345,7 @@ public class EventAndWindowTests
             Assert.Null(h.Tap("item", 2));
             Assert.Null(h.Press("ItemDisposeButton"));
             Assert.Equal("确定要丢弃吗？", h.Text("ItemMainText"));
+            Assert.Equal("ItemUseButton is covered by ItemConfirmButton_L", h.Press("ItemUseButton"));
             Assert.Null(h.Press("ItemConfirmButton_R"));
             Assert.Equal("解毒草\n解除中毒状态。", h.Text("ItemMainText"));
             Assert.Null(h.Press("ItemDisposeButton"));
