@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 
 /// <summary>
-/// In-app purchases through the store's billing service: the ad removal and its restore. A
-/// purchase or restore that goes through removes the ads for good (PlayerData.IsDeletedAd, saved).
+/// In-app purchases through the store's billing service: the ad removal and its restore, and a
+/// pack of crystals. What goes through is kept in PlayerData and saved.
 /// </summary>
 public class Purchaser : MonoBehaviour
 {
@@ -11,15 +11,18 @@ public class Purchaser : MonoBehaviour
     {
         AdDelete,           // 広告削除
         RestoreAdDelete,    // 広告削除の復元
+        Crystal,            // 魔石パック
     }
 
     public delegate void OnCallbackPurchase(Type type, bool isSuccess, PurchaseFailureReason reason);
 
     const string ProductIdAdDelete = "ad_delete";
+    const string ProductIdCrystal = "crystal_pack";
+    const int CrystalPackCount = 10;    // 転生1回分
 
     public void BuyItem(Type type, OnCallbackPurchase callback)
     {
-        BillingStandIn.Buy(ProductIdAdDelete, (isSuccess, reason) =>
+        BillingStandIn.Buy(type == Type.Crystal ? ProductIdCrystal : ProductIdAdDelete, (isSuccess, reason) =>
         {
             OnPurchased(type, isSuccess, reason, callback);
         });
@@ -38,7 +41,14 @@ public class Purchaser : MonoBehaviour
         if (isSuccess)
         {
             PlayerData playerData = PlayerData.GetInstance();
-            playerData.IsDeletedAd = true;
+            if (type == Type.Crystal)
+            {
+                playerData.AddCrystal(CrystalPackCount);
+            }
+            else
+            {
+                playerData.IsDeletedAd = true;
+            }
             playerData.Save(false);
         }
         callback(type, isSuccess, reason);

@@ -63,6 +63,20 @@ public class MenuTests
         }
     }
 
+    [Fact]
+    public void TheStoneWindowSellsAPackOfTenCrystalsWhenPaid()
+    {
+        using (var game = GameOver(crystals: 2))
+        {
+            Assert.Null(game.Press("BuyStone"));
+            BillingStandIn.Paid = true;
+            Assert.Null(game.Press("StoneAddBuyButton"));
+            Assert.Equal("持有魔石：12个", game.Text("StoneAddText"));
+            game.Restart();
+            Assert.Equal(12, game.Get<PlayerData>("PlayerData").CristalCount);
+        }
+    }
+
     static GameHarness Options()
     {
         var game = new GameHarness(1, PassedSave());
