@@ -3,9 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The warp window: one WarpSelect cell per opened stage or stage after a cleared one (its
-/// entrance), and one more for its half-way point once the player has walked that far. A cell
-/// moves the player there.
+/// The warp window: a WarpSelect cell per stage opened or after a cleared one (its entrance and,
+/// once walked to, its half-way point). A cell moves the player there.
 /// </summary>
 public class WarpWindowController : MonoBehaviour
 {

@@ -5,9 +5,8 @@ using System.Linq;
 using Xunit;
 
 /// <summary>
-/// Bosses (issue 9, job 4: at their meters, stage 6's three last bosses with their dialogues and the
-/// ending) and the clear window with the arena, stages 9-10 (job 15), played through the scene as
-/// the program plays it.
+/// Bosses (issue 9, job 4: at their meters, stage 6's last bosses and the ending) and the clear
+/// window with the arena, stages 9-10 (job 15), played through the scene as the program plays it.
 /// </summary>
 public class BossTests
 {

@@ -8,8 +8,7 @@ using Xunit;
 using EventType = RandomEvent.EventType;
 
 // Issue 9 jobs 5-9 (random events, shop, treasure, item and equipment windows) and issue 6's bag
-// and equipment rules, played on a save made past the tutorial. An event is raised the way
-// NormalEvent.EventRaise raises it; a draw that matters is fixed with Random.InitState first.
+// and equipment rules, played on a save made past the tutorial.
 public class EventAndWindowTests
 {
     // Stage 1 at 50 m, 1000 G, 10 crystals, a herb, the club worn, five Blow Lv1 cards; lines

@@ -8,11 +8,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// GameScene as the program plays it (host's GameSession: its scene builder and its input), in a
-/// fresh save folder of its own, with a random seed. Each input runs the game until only input is
-/// awaited. Press/Tap/Drag/Type/Next return null when done, else why not (inactive, not
-/// interactable, or covered: see ScreenAreas). Loading a scene resets the stand-ins' test
-/// switches (GameAdManager.VideoFails, BillingStandIn.Paid): set them after.
+/// GameScene as the program plays it (host's GameSession), in a fresh save folder of its own.
+/// Press/Tap/Drag/Type/Next return null when done, else why not (see ScreenAreas).
 /// </summary>
 public sealed class GameHarness : IDisposable
 {

@@ -4,11 +4,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 9 job 2 (walking: "前进" walks 10 m and the event follows the walk animation; the half-way
-// line; the goal's warp circle and "进入") and job 11 (the warp window), with issue 7's rules: a
-// fade or an animation that never calls back hangs the walk, a looping one runs until stopped, the
-// meter steps by 10 m, a stage not opened is not offered. Played on a save past the tutorial; a
-// draw that matters is fixed with Random.InitState first.
+// Issue 9 job 2 (walking, the half-way line, the goal's warp circle) and job 11 (the warp window),
+// with issue 7's rules, played on a save past the tutorial.
 public class WalkTests
 {
     const string Walking = "勇者前往黑暗深处……";

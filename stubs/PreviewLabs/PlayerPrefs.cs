@@ -9,9 +9,7 @@ namespace PreviewLabs
 {
     /// <summary>
     /// The file has one line per key, sorted: type, key and value separated by tabs, e.g.
-    /// "int	NormalEvent.oldEventIndex	3" (types int, float, string; in keys and strings a backslash,
-    /// tab, newline and carriage return are written \\ \t \n \r). It is read on first use, and read
-    /// again when Application.persistentDataPath has changed since.
+    /// "int	NormalEvent.oldEventIndex	3". It is read on first use.
     /// </summary>
     public static class PlayerPrefs
     {

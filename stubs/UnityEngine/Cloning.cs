@@ -8,8 +8,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Copies what Unity would serialize: public fields (unless [NonSerialized]) and [SerializeField]
-    /// ones, of types Unity can store. References to objects inside the copied tree point to their
-    /// copies; others stay as they are. Other fields keep the values their initializers give.
+    /// ones; references to objects inside the copied tree point to their copies.
     /// </summary>
     internal static class Cloning
     {

@@ -7,9 +7,8 @@ using System.Reflection;
 namespace UnityEngine
 {
     /// <summary>
-    /// Runs the scene as Unity would, on a virtual clock:
-    /// Reset() (empty scene, loading mode) - build the scene - LoadScene() (Awake all, then Start all) -
-    /// Frame() or RunUntilIdle() after each input.
+    /// Runs the scene as Unity would, on a virtual clock: Reset() - build the scene - LoadScene()
+    /// (Awake all, then Start all) - Frame() or RunUntilIdle() after each input.
     /// </summary>
     public static class EngineLoop
     {

@@ -9,10 +9,8 @@ using System.Text;
 namespace UnityEngine
 {
     /// <summary>
-    /// A table file "Data/X" (embedded resource of that name) reads as: line 1 the class name (e.g.
-    /// Entity_ItemData), line 2 the Param column names, then one row per record, all tab separated.
-    /// In string cells \n, \t and \\ stand for a newline, a tab and a backslash. Each Load makes a new
-    /// object (nothing is cached).
+    /// A table file "Data/X" (embedded resource of that name) reads as: line 1 the class name, line 2
+    /// the Param column names, then one row per record, all tab separated.
     /// </summary>
     public static class Resources
     {
