@@ -231,7 +231,7 @@ public class Button : MonoBehaviour
         else
         {
             //ボタンの画像変更
-            ItemButton.GetComponent<UnityEngine.UI.Image>().sprite = Resources.Load<Sprite>(imagePath + "Cancelbutton"); //キャンセルボタンに変える
+            ItemButton.GetComponent<UnityEngine.UI.Image>().sprite = Resources.Load<Sprite>(imagePath + "Itembutton"); //アイテムボタンに戻す
         }
     }
 

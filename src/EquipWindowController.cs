@@ -211,10 +211,10 @@ public class EquipWindowController : MonoBehaviour
                 break;
         }
 
-        // A shop can sell any selected item, whatever the equip rules say.
+        // A shop can sell any selected item, whatever the equip rules say, but not an empty slot.
         if (IsShop)
         {
-            isenable = true;
+            isenable = equipSelect.ItemInfo != null;
         }
 
         if (IsBlacksmith)

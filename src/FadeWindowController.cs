@@ -68,8 +68,7 @@ public class FadeWindowController : MonoBehaviour
 		gameObject.SetActive(true);
 
 		// Steps are interval divided by tick, truncated: 2.5 / 0.025 gives 100 steps of percent /
-		// 100. The last step sets plus * 99, so a 0.7 target ends at 0.693. With count 0 the loop
-		// never runs and alpha stays 0.
+		// 100. The final SetFadeAlpha(percent) reaches the target, even when count is 0.
 		int count = (int)(interval / intervalTick);
 		float plus = percent / count;
 		
@@ -78,12 +77,13 @@ public class FadeWindowController : MonoBehaviour
 			SetFadeAlpha(plus * i);
 			yield return new WaitForSeconds(intervalTick);
 		}
+		SetFadeAlpha(percent);
 	}
 	
 
 	public void Hide(float interval = intervalDefaultFade)
 	{
-		FadeIn(intervalDefaultFade);
+		FadeIn(interval);
 	}
 
 	/// <summary>
@@ -113,5 +113,6 @@ public class FadeWindowController : MonoBehaviour
 			yield return new WaitForSeconds(intervalTick);
 		}
 		SetFadeAlpha(0.0f);
+		if (callback != null) callback();
 	}
 }

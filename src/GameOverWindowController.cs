@@ -128,7 +128,6 @@ public class GameOverWindowController : MonoBehaviour
         {
             // error
             StartCoroutine(ShowErrorMsg("魔石不足。"));
-            _NormalEvent.EnableInput(false);
             return;
         }
 

@@ -543,7 +543,8 @@ public class ItemWindowController : MonoBehaviour
     /// <param name="msg1">改行前</param>
     private IEnumerator UseItemRandomBox(ItemData itemData, string msg1)
     {
-        // Input stays disabled for the whole delay and is enabled again only at the end.
+        // Input stays disabled for the whole delay; in battle it stays so until the close coroutine
+        // that UseItemAfter starts passes the turn, else it is enabled again at the end.
         battleEvent._NormalEvent.DisableInput();
         ShowMessage(msg1, itemData.ItemComment2);
         yield return new WaitForSeconds(intervalCloseWindowInBattle);
@@ -584,7 +585,7 @@ public class ItemWindowController : MonoBehaviour
             PlayerStatus.GetInstance().ShowStatus(false);
             UseItemAfter();
         }
-        battleEvent._NormalEvent.EnableInput(false);
+        if (!battleEvent.IsInBattle) battleEvent._NormalEvent.EnableInput(false);
     }
     /// <summary>
     /// カードのレベルアップアイテムを使う

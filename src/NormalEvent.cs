@@ -731,7 +731,10 @@ public class NormalEvent : MonoBehaviour
                     if (isEnd)
                     {
                         i = j;
-                        break;
+                        // A tag right after this one is copied in the same step.
+                        if (c != '<') break;
+                        isColorTag = !isColorTag;
+                        isEnd = false;
                     }
 
                     data += c;

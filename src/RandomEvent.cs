@@ -633,7 +633,7 @@ public class RandomEvent : MonoBehaviour {
         else
         {
             // 神に戦闘
-            _eventType = EventType.EventEnd;
+            _eventType = EventType.EventBattle;
             // For the battle branch, the statue and button screen are hidden before the enemy
             // appears, and no timed return to normal mode is started.
             Godstatue.SetActive(false);
@@ -818,6 +818,7 @@ public class RandomEvent : MonoBehaviour {
         DeadMan02.SetActive(false);
         DeadMan03.SetActive(false);
         Stone.SetActive(false);
+        Gold.SetActive(false);
 
         // The left button is enabled again before it is hidden, so the next event shows it ready
         // for input.

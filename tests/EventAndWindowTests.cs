@@ -322,7 +322,7 @@ public class EventAndWindowTests
     [Fact]
     public void ItemWindowUsesRefusesDropsAfterConfirmingAndUsesBattleItemsInBattle()
     {
-        using (var h = Start("int\tPlayerData.PlayerHp\t20", "string\tItemLoad.ListItem\t1,1,5,2"))
+        using (var h = Start("int\tPlayerData.PlayerHp\t20", "string\tItemLoad.ListItem\t1,1,5,2,11"))
         {
             PlayerData p = h.Get<PlayerData>("PlayerData");
             ItemLoad items = h.Get<ItemLoad>("ItemLoad");
@@ -339,7 +339,7 @@ public class EventAndWindowTests
                 Assert.Equal(message, h.Text("ItemMainText") + (message.EndsWith("\n") ? "\n" : ""));
             }
             Assert.Equal(50, p.PlayerHp);
-            Assert.Equal(new[] { 1, 5, 2 }, items.ListItem);
+            Assert.Equal(new[] { 1, 5, 2, 11 }, items.ListItem);
 
             Assert.Null(h.Tap("item", 2));
             Assert.Null(h.Press("ItemDisposeButton"));
@@ -350,7 +350,7 @@ public class EventAndWindowTests
             Assert.Null(h.Press("ItemDisposeButton"));
             Assert.Null(h.Press("ItemConfirmButton_L"));
             Assert.Equal("已丢弃解毒草。", h.Text("ItemMainText"));
-            Assert.Equal(new[] { 1, 5 }, items.ListItem);
+            Assert.Equal(new[] { 1, 5, 11 }, items.ListItem);
             Assert.Null(h.Press("ItemButton"));
 
             Raise(h, gem => gem.GetComponent<BattleEvent>().BattleEventRaise());
@@ -361,8 +361,17 @@ public class EventAndWindowTests
             Assert.Null(h.Tap("item", 1));
             Assert.Null(h.Press("ItemUseButton"));          // the fire charm: 40
             Assert.Equal(960, battle._MonsterData.Monsterhp);
-            Assert.Equal(new[] { 1 }, items.ListItem);
+            Assert.Equal(new[] { 1, 11 }, items.ListItem);
             Assert.Null(h.Text("ItemMainText"));            // the window closed, the turn passed
+            Assert.Contains("BattleButton_L", h.PressableButtons());
+
+            Assert.Null(h.Press("ItemButton"));             // the box: input stays locked until the turn passes
+            Assert.Null(h.Tap("item", 1));
+            h.Find("ItemUseButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            EngineLoop.RunUntilIdle(1.5f);
+            Assert.True(h.Find("ToutchCancelPanel").activeSelf);
+            h.Wait();
+            Assert.Equal(new[] { 1 }, items.ListItem);
             Assert.Contains("BattleButton_L", h.PressableButtons());
         }
     }
