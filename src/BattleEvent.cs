@@ -193,48 +193,41 @@ public class BattleEvent : MonoBehaviour
         // floor*100+10..19. For example, on floor 3 before the half-way meter the result is 300 to
         // 309.
         int id = floor * 100 + (isStageHalfBefore() ? 0 : 10);
-        int no = id + UnityEngine.Random.Range(0, 10);
-        return no;
+        return id + UnityEngine.Random.Range(0, 10);
     }
     // レアモンスターを取得する 1-20～1-21
     int getRareEnemyId(int floor)
     {
         // The int overload of Random.Range excludes its upper bound, so this returns floor*100+20
         // or +21, for example 320 or 321.
-        int no = UnityEngine.Random.Range(floor * 100 + 20, floor * 100 + 22);
-        return no;
+        return UnityEngine.Random.Range(floor * 100 + 20, floor * 100 + 22);
     }
     // 交叉路のモンスターを取得する 1-30～1-31
     int getCrossEnemyId(int floor)
     {
-        int no = UnityEngine.Random.Range(floor * 100 + 30, floor * 100 + 32);
-        return no;
+        return UnityEngine.Random.Range(floor * 100 + 30, floor * 100 + 32);
     }
     // 石棺のモンスターを取得する 1-40～1-41
     int getCemetaryEnemyId(int floor)
     {
-        int no = UnityEngine.Random.Range(floor * 100 + 40, floor * 100 + 42);
-        return no;
+        return UnityEngine.Random.Range(floor * 100 + 40, floor * 100 + 42);
     }
     // 頭目、ボスのモンスターを取得する 1-55～1-59
     int getBossEnemyId(int floor)
     {
         // For example, floor 6 with boss 5 gives id 655. GetBossNumber must be above 0 here, or a
         // normal-range id comes back.
-        int no = floor * 100 + GetBossNumber() + 50;
-        return no;
+        return floor * 100 + GetBossNumber() + 50;
     }
     // 女神像モンスターを取得する 1-80、1-81
     int getGoddessEnemyId(int floor)
     {
-        int no = UnityEngine.Random.Range(floor * 100 + 80, floor * 100 + 82);
-        return no;
+        return UnityEngine.Random.Range(floor * 100 + 80, floor * 100 + 82);
     }
     // 擬態モンスターを取得する 1-90、1-91
     int getMimicEnemyId(int floor)
     {
-        int no = UnityEngine.Random.Range(floor * 100 + 90, floor * 100 + 92);
-        return no;
+        return UnityEngine.Random.Range(floor * 100 + 90, floor * 100 + 92);
     }
 
     public void ShowEnemy(int Floor, EnemyType enemy)
@@ -559,7 +552,7 @@ public class BattleEvent : MonoBehaviour
         // カードを裏返しながら入力を受け付けないようにする
         _NormalEvent.DisableInput();
 
-        bool isMonsterTurn = _MonsterData.MinusTurn(turn);
+        _MonsterData.MinusTurn(turn);
         UpdateMonsterTurn();
         UpdateMonsterHpGauge();
         playerData.AddTurn();
@@ -980,7 +973,7 @@ public class BattleEvent : MonoBehaviour
         string msg1 = string.Empty;
         string msg2 = string.Empty;
 
-        string name = playerData.PlayerName;
+        string playerName = playerData.PlayerName;
 
         bool isEscape = false;
         bool isCardLevelDown = false;
@@ -1012,12 +1005,12 @@ public class BattleEvent : MonoBehaviour
             }
             else if (playerData.SetCurse())
             {
-                msg2 = string.Format("{0}在{1}回合后应该就会死亡吧。", name, playerData.MaxTurnCurse);
+                msg2 = string.Format("{0}在{1}回合后应该就会死亡吧。", playerName, playerData.MaxTurnCurse);
                 StartPlayerDamageAnimation();
             }
             else
             {
-                msg2 = string.Format("然而，{0}已经受到了诅咒……", name);
+                msg2 = string.Format("然而，{0}已经受到了诅咒……", playerName);
             }
         }
         else if (isHitPercent(_MonsterData.Actrate08))
@@ -1052,12 +1045,12 @@ public class BattleEvent : MonoBehaviour
                 {
                     if (playerData.SetStone())
                     {
-                        msg2 = string.Format("{0}在{1}回合后应该就会石化吧。", name, playerData.MaxTurnStone);
+                        msg2 = string.Format("{0}在{1}回合后应该就会石化吧。", playerName, playerData.MaxTurnStone);
                         StartPlayerDamageAnimation();
                     }
                     else
                     {
-                        msg2 = string.Format("然而，{0}已经陷入了石化状态……", name);
+                        msg2 = string.Format("然而，{0}已经陷入了石化状态……", playerName);
                     }
                 }
             }
@@ -1096,9 +1089,9 @@ public class BattleEvent : MonoBehaviour
         else if (isHitPercent(_MonsterData.Actrate04))
         { // HP回復判定
             msg1 = "{0}咏唱了恢复魔法！";
-            int damage = _MonsterData.Monstermag * 2;
-            damage = _MonsterData.AddHp(damage);
-            msg2 = string.Format("{0}的HP恢复了{1}！", _MonsterData.MonsterName, damage);
+            int recoverHp = _MonsterData.Monstermag * 2;
+            recoverHp = _MonsterData.AddHp(recoverHp);
+            msg2 = string.Format("{0}的HP恢复了{1}！", _MonsterData.MonsterName, recoverHp);
             se = SoundManager.SE.HpRecoverry;
         }
         else if (isHitPercent(_MonsterData.Actrate03))
@@ -1204,10 +1197,7 @@ public class BattleEvent : MonoBehaviour
 
         yield return new WaitForSeconds(wait);
 
-        bool isSkillEnable = SkillCheck();
-
-        string status = string.Empty;
-        string skill = string.Empty;
+        SkillCheck();
 
         // ターンのメッセージ
         string msg = string.Format("{0}在观望。", _MonsterData.MonsterName);
