@@ -221,7 +221,7 @@ public class NormalEvent : MonoBehaviour
         RandomEvent.EventType resultRandomEventType = RandomEvent.EventType.Normal;
         bool isBossBattle = _BattleEvent.IsBossBattle();
 
-        int raiodIndex = 0;
+        int drawCount = 0;
         do
         {
             resultIndex = GetSelectEventIndex();
@@ -259,10 +259,10 @@ public class NormalEvent : MonoBehaviour
                 isEnd = true;
             }
 
-            raiodIndex++;
+            drawCount++;
             // Every branch above sets isEnd, so this cap at 11 passes only bounds the loop if a
             // branch ever leaves it unset.
-            if (raiodIndex > 10 && !isEnd)
+            if (drawCount > 10 && !isEnd)
             {
                 isEnd = true;
             }
@@ -599,21 +599,21 @@ public class NormalEvent : MonoBehaviour
             ? "Images/Background/Dungeon{0:00}/Background{0:00}_4" // ボス戦背負う
             : "Images/Background/Dungeon{0:00}/Background{0:00}_3";
 
-        int filename = stageNumber;
+        int dungeonNumber = stageNumber;
 
         if (stageNumber >= 9)
         {
             // ラスボス前以降は背景画像が11Fの直前なので
-            filename = stageNumber + 1;
+            dungeonNumber = stageNumber + 1;
             bgImagePath = "Images/Background/Dungeon{0:00}/Background{0:00}";
         } // 魔王戦なら11Fの部屋
         else if (bossNo == 6 || bossNo == 7)
         {
-            filename = 9;
+            dungeonNumber = 9;
             bgImagePath = "Images/Background/Dungeon{0:00}/Background{0:00}";
         }
 
-        string path = string.Format(bgImagePath, filename);
+        string path = string.Format(bgImagePath, dungeonNumber);
         Debug.Log(string.Format("SetBackGround: stage:{0} bossNo:{1} path:{2}", stageNumber, bossNo, path));
         imageBackGround.sprite = Resources.Load<Sprite>(path);
     }
@@ -648,9 +648,9 @@ public class NormalEvent : MonoBehaviour
         SetMessageWithEffect(message);
     }
 
-    public void EnableInput(bool isEnable = false)
+    public void EnableInput(bool isDisable = false)
     {
-        ToutchCancelPanel.SetActive(isEnable);
+        ToutchCancelPanel.SetActive(isDisable);
     }
 
     public void DisableInput()

@@ -471,7 +471,7 @@ public class RandomEvent : MonoBehaviour {
         _eventType = EventType.EventEnd;
         // 75%で成功
         if (Probability.DetectFromPercent(75) && 
-            playerData.PlayerLv < 999)
+            playerData.PlayerLv < PlayerData.MaxLevel)
         {
             // レベルアップ
             playerData.LevelUpByItem();

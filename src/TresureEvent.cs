@@ -108,8 +108,7 @@ public class TresureEvent : MonoBehaviour
     // 宝箱メッセージ初期化
     private void SetCrystalTreasureMessage()
     {
-        string addMagicStone = "有个宝箱。需要观看广告才能打开。\n";
-        _NormalEvent.SetMessage(addMagicStone);
+        _NormalEvent.SetMessage("有个宝箱。需要观看广告才能打开。\n");
         TresureButton_LText.text = "观看";
         TresureButton_RText.text = "无视";
 
