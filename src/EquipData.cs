@@ -87,7 +87,7 @@ public class EquipData
     public bool IsWeapon()
     {
         bool isResult = false;
-        switch ((EquipData.Type)GetEquipType())
+        switch (GetEquipType())
         {
             case EquipData.Type.Dagger:
             case EquipData.Type.Sword:
@@ -104,7 +104,7 @@ public class EquipData
     public bool IsArmor()
     {
         bool isResult = false;
-        switch ((EquipData.Type)GetEquipType())
+        switch (GetEquipType())
         {
             case EquipData.Type.Shield:
             case EquipData.Type.Armor:
@@ -117,7 +117,7 @@ public class EquipData
     public bool IsWand()
     {
         bool isResult = false;
-        switch ((EquipData.Type)GetEquipType())
+        switch (GetEquipType())
         {
             case EquipData.Type.Wand:isResult = true; break;
         }

@@ -178,7 +178,7 @@ public class EquipWindowController : MonoBehaviour
         }
 
         // In Blacksmith mode the cancel button stays usable with nothing selected.
-        EnableButton(false, IsBlacksmith ? true : false);
+        EnableButton(false, IsBlacksmith);
         SetButtonText(false);
     }
 
@@ -190,7 +190,7 @@ public class EquipWindowController : MonoBehaviour
         textButtonDrop.color = isEnableDrop ? button.colorButtonTextEnable : button.colorButtonTextDisable;
     }
 
-    public void OnClickItem(GameObject gameObject, EquipItemInfo itemId)
+    public void OnClickItem(GameObject gameObject, EquipItemInfo itemInfo)
     {
         cursorObject.transform.localPosition = gameObject.transform.localPosition;
         cursorObject.SetActive(true);
@@ -199,14 +199,14 @@ public class EquipWindowController : MonoBehaviour
 
         bool isenable = false;
         bool isdrop = false;
-        switch ((EquipSelect.Type)equipSelect.SlotType)
+        switch (equipSelect.SlotType)
         {
             case EquipSelect.Type.EquipSlot:
                 isenable = equipLoad.isRemoveEquip((EquipLoad.EquipType)equipSelect.ItemIndex); //装備中取り出し可否
                 isdrop = !equipLoad.isEmptyEquipSlot((EquipLoad.EquipType)equipSelect.ItemIndex);  //空白欄はドロップ不可
                 break;
             case EquipSelect.Type.ItemSlot:
-                isenable = equipLoad.isCanEquipItem(itemId.Id); //装備可否
+                isenable = equipLoad.isCanEquipItem(itemInfo.Id); //装備可否
                 isdrop = true;
                 break;
         }
@@ -227,10 +227,10 @@ public class EquipWindowController : MonoBehaviour
 
         EnableButton(isenable, isdrop);
         // Only an equip slot in Normal mode shows "remove" instead of "equip".
-        SetButtonText((EquipSelect.Type)equipSelect.SlotType == EquipSelect.Type.EquipSlot);
+        SetButtonText(equipSelect.SlotType == EquipSelect.Type.EquipSlot);
     }
 
-    void UpdateItemDescription(EquipItemInfo itemId, EquipSelect.Type type = EquipSelect.Type.ItemSlot)
+    void UpdateItemDescription(EquipItemInfo itemInfo, EquipSelect.Type type = EquipSelect.Type.ItemSlot)
     {
         string name = "装备品名 ";
         string commentShort = "种类";
@@ -245,18 +245,18 @@ public class EquipWindowController : MonoBehaviour
         int magBase = 0;
         int agiBase = 0;
 
-        if (itemId != null)
+        if (itemInfo != null)
         {
-            name = itemId.Name;
-            commentShort = itemId.EquipData.EquipComment1;
-            commentLong = itemId.EquipData.EquipComment2;
-            atk = itemId.Atk;
-            def = itemId.Def;
-            mag = itemId.Mag;
-            agi = itemId.EquipData.EquipAgi;
+            name = itemInfo.Name;
+            commentShort = itemInfo.EquipData.EquipComment1;
+            commentLong = itemInfo.EquipData.EquipComment2;
+            atk = itemInfo.Atk;
+            def = itemInfo.Def;
+            mag = itemInfo.Mag;
+            agi = itemInfo.EquipData.EquipAgi;
 
             // 入れ替え前ステータス取得
-            var baseEquip = equipLoad.GetEquipSlotItem(equipLoad.GetEquipTypeByEquipItem(itemId.Id));
+            var baseEquip = equipLoad.GetEquipSlotItem(equipLoad.GetEquipTypeByEquipItem(itemInfo.Id));
             // A bag item is compared with what is worn in its slot. A bag sword with attack 12
             // against a worn attack of 8 shows +4 in the plus colour. For an equipped item the
             // base stays 0, so its own stats show.
@@ -270,13 +270,13 @@ public class EquipWindowController : MonoBehaviour
 
             if (IsShop)
             {
-                price = string.Format("<color={0}>售价 {1}</color>", Lib.GetColorString(colorPrice), itemId.EquipData.SellPrice);
+                price = string.Format("<color={0}>售价 {1}</color>", Lib.GetColorString(colorPrice), itemInfo.EquipData.SellPrice);
             }
 
             if (IsBlacksmith)
             {
                 string priceMsg = "不可强化";
-                if (itemId.IsCanPowerUp())
+                if (itemInfo.IsCanPowerUp())
                 {
                     priceMsg = string.Format("费用 魔石{0}个", GetPriceBlackSmith());
                 }
@@ -401,12 +401,12 @@ public class EquipWindowController : MonoBehaviour
             return;
         }
 
-        var itemId = equipSelect.ItemInfo;
+        var itemInfo = equipSelect.ItemInfo;
         int index = equipSelect.ItemIndex;
         EquipLoad.EquipType equipTypeTo = (EquipLoad.EquipType)equipSelect.ItemIndex;
         // The data is captured before the change so the message can name the item after the
         // selection is reset.
-        EquipData dataEquipSelect = itemId.EquipData;
+        EquipData dataEquipSelect = itemInfo.EquipData;
         string message = string.Empty;
         bool isNeedResetCard = false;
       

@@ -48,7 +48,7 @@ public class ShopEvent : MonoBehaviour
     List<GameObject> listEquipObject = new List<GameObject>();
     List<Image> listEquipImage = new List<Image>();
     List<EquipSelect> listEquipSelect = new List<EquipSelect>();
-    List<EquipItemInfo> listEquipId = new List<EquipItemInfo>();
+    List<EquipItemInfo> listEquipInfo = new List<EquipItemInfo>();
 
     ItemSelect itemSelect;
     EquipSelect equipSelect;
@@ -251,7 +251,7 @@ public class ShopEvent : MonoBehaviour
         {
             candidatesEquip.Remove(equip);
         }
-        this.listEquipId.Clear();
+        this.listEquipInfo.Clear();
         for (int i = 0; i < maxSellItem; i++)
         {
             int max = candidatesEquip.Count;
@@ -261,7 +261,7 @@ public class ShopEvent : MonoBehaviour
                 EquipData equip = candidatesEquip[Random.Range(0, max)];
                 // A shop equipment piece is created with the second argument as 0.
                 equipInfo = new EquipItemInfo(equip, 0);
-                this.listEquipId.Add(equipInfo);
+                this.listEquipInfo.Add(equipInfo);
                 candidatesEquip.Remove(equip);
             }
             this.listEquipSelect[i].ItemInfo = equipInfo;
@@ -284,7 +284,7 @@ public class ShopEvent : MonoBehaviour
     }
 
     /// <summary>
-    /// Redraws every slot from listItemId and listEquipId. An index past the list end, an id of 0,
+    /// Redraws every slot from listItemId and listEquipInfo. An index past the list end, an id of 0,
     /// or a null entry shows the placeholder sprite.
     /// </summary>
     public void UpdateItemList()
@@ -310,10 +310,10 @@ public class ShopEvent : MonoBehaviour
         {
             string imageFileName = DUMMY_IMAGE_EQUIP;
             EquipItemInfo equipInfo = null;
-            if (this.listEquipId.Count > i)
+            if (this.listEquipInfo.Count > i)
             {
 
-                equipInfo = this.listEquipId[i];
+                equipInfo = this.listEquipInfo[i];
                 if (equipInfo != null)
                 {
                     imageFileName = this.equipLoad._EquipStatus.GetItemData(equipInfo.Id).EquipImage;
@@ -444,7 +444,7 @@ public class ShopEvent : MonoBehaviour
         EnableButton(playerData.GoldCount >= itemPrice);
     }
 
-    public void OnClickEquip(GameObject gameObject, EquipItemInfo itemId)
+    public void OnClickEquip(GameObject gameObject, EquipItemInfo itemInfo)
     {
         this.cursorObject.transform.localPosition = gameObject.transform.localPosition;
         this.cursorObject.SetActive(true);
@@ -455,7 +455,7 @@ public class ShopEvent : MonoBehaviour
         UpdateEquipDescription(this.equipSelect.ItemInfo.Id, this.equipSelect.SlotType);
 
         // 購入ボタンを押せるか
-        int itemPrice = this.equipLoad._EquipStatus.GetItemData(itemId.Id).EquipPrice;
+        int itemPrice = this.equipLoad._EquipStatus.GetItemData(itemInfo.Id).EquipPrice;
         EnableButton(playerData.GoldCount >= itemPrice);
     }
 
@@ -512,7 +512,7 @@ public class ShopEvent : MonoBehaviour
             _PlayerStatus.ShowStatus(false);
 
             // リストから削除する
-            this.listEquipId[equipSelect.ItemIndex] = null;
+            this.listEquipInfo[equipSelect.ItemIndex] = null;
             this.listEquipSelect[equipSelect.ItemIndex].ItemInfo = null;
 
             // 更新する

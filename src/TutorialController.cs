@@ -100,10 +100,10 @@ public class TutorialController : MonoBehaviour
     public static TutorialController GetInstance()
     {
         // 処理速度を上げるためにFind関数ではなくシーンのゲームオブジェクトのタグで対象を探す方法もあり
-        GameObject turnControllerObject = GameObject.Find("GameManager");
-        if (turnControllerObject != null)
+        GameObject gameManagerObject = GameObject.Find("GameManager");
+        if (gameManagerObject != null)
         {
-            return turnControllerObject.GetComponent<TutorialController>();
+            return gameManagerObject.GetComponent<TutorialController>();
         }
         return null;
     }
